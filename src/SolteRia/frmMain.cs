@@ -746,7 +746,7 @@ namespace SolteRia
 				else
 					FormStartUp.Dispose();
 
-				PortID = Global.FormResponse;
+				PortID = (int)Global.FormResponse;
 			}
 
 			if (PortID >= 0)

@@ -815,7 +815,7 @@ namespace SolteRia
 
             try
             {
-                UInt32 dwKey = 0x2042u;
+                UInt32 dwKey = 8260;
                 bool fPassProtect = false;
                 string Pass = "";
                 if (MessageBox.Show(this, "Would you like to password-protect the file?", "Use password?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Reflection;
 using System.Diagnostics;
 using SolteRia;
-using SolteRia.ToolsLib;
 using CIEchartLib;
 using CIE1976chartLib;
 
