@@ -1,0 +1,162 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SolteRia.Tests
+{
+    /// <summary>
+    /// One UI thread for the whole run, and the stand-in device on /dev/ttyUSB9 (serial 4321).
+    /// </summary>
+    public sealed class Harness : IDisposable
+    {
+        public const string Port = "/dev/ttyUSB9";
+        public const string Serial = "4321";
+        public static readonly string Root = FindRoot();
+
+        private readonly Process device;
+        private readonly Thread ui;
+        private Control marshal;
+
+        public Harness()
+        {
+            device = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + Port + " --serial " + Serial) { UseShellExecute = false });
+            Poll(() => File.Exists(Port), 10000);
+
+            var ready = new ManualResetEvent(false);
+            ui = new Thread(() =>
+            {
+                marshal = new Control();
+                marshal.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            ready.WaitOne();
+        }
+
+        public void Dispose()
+        {
+            try { Ui(() => Application.ExitThread()); } catch { }
+            try { device.Kill(); } catch { }
+            try { File.Delete(Port); } catch { }
+        }
+
+        private static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "stubs")))
+                dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
+        // ----- running on the UI thread
+
+        public T Ui<T>(Func<T> f) => (T)marshal.Invoke(f);
+        public void Ui(Action a) => marshal.Invoke(a);
+        public void Post(Action a) => marshal.BeginInvoke(a);
+
+        public static void Poll(Func<bool> condition, int timeoutMs = 15000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out waiting");
+                Thread.Sleep(50);
+            }
+        }
+
+        public void PollUi(Func<bool> condition, int timeoutMs = 15000) => Poll(() => Ui(condition), timeoutMs);
+
+        /// <summary>Waits for an open form whose type name or Name is given</summary>
+        public Form WaitForm(string name, int timeoutMs = 15000)
+        {
+            Form found = null;
+            PollUi(() => (found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => (f.Name == name || f.GetType().Name == name) && f.Visible)) != null, timeoutMs);
+            return found;
+        }
+
+        /// <summary>Answers the next message box with the given result; returns its text</summary>
+        public string AnswerMessageBox(DialogResult result)
+        {
+            Form box = WaitForm("MessageBoxForm");
+            string text = Ui(() => string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text)) + " " + Get(box, "msgbox_text"));
+            Ui(() => box.DialogResult = result);
+            return text;
+        }
+
+        // ----- reflection on the program's own private members
+
+        public static object Get(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                    return f.GetValue(o);
+            }
+            return null;
+        }
+
+        public static void Set(object o, string name, object value) =>
+            o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+        public static object Call(object o, string name, params object[] args) =>
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+
+        public static T Field<T>(object form, string name) => (T)Get(form, name);
+
+        // ----- the main window
+
+        /// <summary>Opens the main window and waits until detection has listed the stand-in device</summary>
+        public frmMain StartMain()
+        {
+            frmMain main = Ui(() => { var f = new frmMain(); f.Show(); return f; });
+            PollUi(() => Field<ToolStripComboBox>(main, "lstPorts").Items.Cast<object>().Any(i => i.ToString().Contains(Port)) && !(bool)Get(main, "DetectionInProgress"), 30000);
+            return main;
+        }
+
+        public void Connect(frmMain main)
+        {
+            Ui(() =>
+            {
+                var ports = Field<ToolStripComboBox>(main, "lstPorts");
+                ports.SelectedIndex = ports.Items.Cast<object>().ToList().FindIndex(i => i.ToString().Contains(Port));
+                Call(main, "btnConnect_Click", null, EventArgs.Empty);
+            });
+            Assert.True(Ui(() => Field<ToolStripButton>(main, "btnDisconnect").Visible), Ui(() => Field<ToolStripStatusLabel>(main, "lblStatus").Text));
+        }
+
+        /// <summary>Types a command in the command box and presses Enter</summary>
+        public void Type(frmMain main, string command)
+        {
+            Ui(() =>
+            {
+                var box = Field<TextBox>(main, "txtCommand");
+                box.Text = command;
+                Call(main, "txtCommand_KeyPress", box, new KeyPressEventArgs('\r'));
+            });
+        }
+
+        public string Log(frmMain main) => Ui(() => Field<RichTextBox>(main, "txtLog").Text);
+
+        public void Close(frmMain main)
+        {
+            Ui(() =>
+            {
+                if (Field<ToolStripButton>(main, "btnDisconnect").Visible)
+                    Call(main, "btnDisconnect_Click", null, EventArgs.Empty);
+                main.Close();
+            });
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<Harness> { }
+}
