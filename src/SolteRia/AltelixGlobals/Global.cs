@@ -12,6 +12,11 @@ using System.Management;
 using System.Security;
 using System.Drawing;
 using System.Reflection;
+using IronPython.Hosting;
+using IronPython.Runtime.Exceptions;
+using Microsoft.Scripting;
+using Microsoft.Scripting.Hosting;
+using SolteRia.PythonScriptingLib;
 
 namespace SolteRia
 {
@@ -261,7 +266,72 @@ namespace SolteRia
                     Console.WriteLine("ERROR: This feature is not available on Linux");
                 return -1;
             }
-            return 0;
+
+            //Read the script (encrypted scripts are decrypted the way FCS scripts are)
+            string ScriptSource = "";
+            try
+            {
+                if (Path.GetExtension(ScriptPath).ToLower() == ".pye")
+                {
+                    int Loaded = DecryptScript(Owner, ScriptPath, Commandline, ref ScriptSource);
+                    if (Loaded != 1)
+                        return Loaded;
+                }
+                else
+                    ScriptSource = File.ReadAllText(ScriptPath);
+            }
+            catch
+            {
+                if (Commandline == false)
+                    MessageBox.Show(Owner, "Unable to open script file '" + ScriptPath, "Unknown error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                else
+                    Console.WriteLine("ERROR: Unable to open script file '" + ScriptPath + "'");
+                return -1;
+            }
+
+            //Run it with the Altelix API in its scope
+            using (PythonScripting Altelix = new PythonScripting(Owner, PrintToOutputCallback, ClearOutputCallback, Commandline, EchoCommands, EchoResponses))
+            {
+                ScriptEngine Engine = Python.CreateEngine();
+                ICollection<string> SearchPaths = Engine.GetSearchPaths();
+                SearchPaths.Add(Path.GetDirectoryName(Path.GetFullPath(ScriptPath)));
+                string PythonDirectory = GetPythonDirectory();
+                if (PythonDirectory.Length > 0)
+                    SearchPaths.Add(Path.Combine(PythonDirectory, "Lib"));
+                Engine.SetSearchPaths(SearchPaths);
+
+                ScriptScope Scope = Engine.CreateScope();
+                Scope.SetVariable("Altelix", Altelix);
+
+                ScriptExTime_Ini = DateTime.Now;
+                ScriptExTime_End = DateTime.MinValue;
+                try
+                {
+                    Engine.CreateScriptSourceFromString(ScriptSource, ScriptPath, SourceCodeKind.File).Execute(Scope);
+                }
+                catch (SystemExitException)
+                {
+                    //sys.exit() ends the script normally
+                }
+                catch (Exception e)
+                {
+                    ScriptExTime_End = DateTime.Now;
+
+                    int ScriptLine = e is SyntaxErrorException ? ((SyntaxErrorException)e).Line : 0;
+                    IList<Microsoft.Scripting.Runtime.DynamicStackFrame> Frames = Engine.GetService<ExceptionOperations>().GetStackFrames(e);
+                    if (ScriptLine == 0 && Frames.Count > 0)
+                        ScriptLine = Frames[0].GetFileLineNumber();
+
+                    if (Commandline == false)
+                        MessageBox.Show(Owner, "Error while executing the script on line " + ScriptLine + Environment.NewLine + e.Message, "Script error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    else
+                        Console.WriteLine("ERROR: Error while executing the script on line " + ScriptLine + ": " + e.Message);
+                    return -1;
+                }
+                ScriptExTime_End = DateTime.Now;
+
+                return Altelix.fQuitProgram ? 99 : 0;
+            }
         }
 
         private static string GetPythonDirectory()
@@ -318,70 +388,9 @@ namespace SolteRia
                 //Try to open script
                 if (ScriptPath.Contains(".fce"))
                 {
-                    uint DecKey = 8260;
-                    int ProtectedPass = 0;
-
-                    //Check if is passProtected
-                    using (Script = new StreamReader(ScriptPath))
-                    {
-                        if (Script.BaseStream.Length > "[PASSPROTECTED]".Length)
-                            Script.BaseStream.Seek(-"[PASSPROTECTED]".Length, SeekOrigin.End);
-                        if (Script.ReadToEnd() == "[PASSPROTECTED]")
-                        {
-                            //Ask for password
-                            string pass = "";
-                            using (Inputbox inputBox = new Inputbox())
-                            {
-                                if (inputBox.Show(Owner, "Password protect", "Enter password", FormStartPosition.CenterParent, true) != DialogResult.OK)
-                                    return 0;
-                                pass = inputBox.Value;
-                                if (pass.Length == 0)
-                                    return 0;
-                            }
-
-                            //Calculate Decryption Key
-                            for (Int32 i = 0; i < pass.Length; i++)
-                            {
-                                DecKey += pass[i];
-                                DecKey ^= (uint)(pass[i]) << i;
-                            }
-
-                            ProtectedPass = (Int32)Script.BaseStream.Length - "[PASSPROTECTED]".Length;
-                        }
-                    }
-
-                    Encryption encryption = new Encryption(DecKey);
-
-                    if (encryption.DecryptFile(ref ScriptSource, Path.GetFullPath(ScriptPath), ProtectedPass) == false)
-                    {
-                        if (Commandline == false)
-                            MessageBox.Show(Owner, "An error occurred while trying to load the Script.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        else
-                            Console.WriteLine("ERROR: An error occurred while trying to load the Script.");
-                        return -1;
-                    }
-
-                    //Verify that password is correct (Content should not be crypted)
-                    int UnreadableChars = 0;
-                    bool SomeCharactersLessThan4Found = false;
-                    for (Int32 i = 0; i < ScriptSource.Length; i++)
-                    {
-                        if (ScriptSource[i] < 4)
-                            SomeCharactersLessThan4Found = true;
-                        if (ScriptSource[i] > 127)
-                            UnreadableChars += 1;
-                    }
-                    if ((UnreadableChars) > (ScriptSource.Length / 4) && !ScriptSource.Contains("@ALTELIX") && !ScriptSource.Contains("RUN"))
-                        SomeCharactersLessThan4Found = true;
-
-                    if (SomeCharactersLessThan4Found == true)
-                    {
-                        if (Commandline == false)
-                            MessageBox.Show(Owner, "Unable to decrypt file properly.", "Decryption error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        else
-                            Console.WriteLine("ERROR: Unable to decrypt file properly");
-                        return -1;
-                    }
+                    int Loaded = DecryptScript(Owner, ScriptPath, Commandline, ref ScriptSource);
+                    if (Loaded != 1)
+                        return Loaded;
 
                     
                 }
@@ -1951,6 +1960,80 @@ namespace SolteRia
                 return 99;
 
             return 0;
+        }
+
+
+        //Decrypts an encrypted script (.fce, .pye), asking for the password when the file is protected.
+        //Returns 1 when decrypted, 0 when no password was given, -1 on errors (already reported)
+        private static int DecryptScript(System.Windows.Forms.IWin32Window Owner, string ScriptPath, bool Commandline, ref string ScriptSource)
+        {
+            StreamReader Script;
+
+            uint DecKey = 8260;
+            int ProtectedPass = 0;
+
+            //Check if is passProtected
+            using (Script = new StreamReader(ScriptPath))
+            {
+                if (Script.BaseStream.Length > "[PASSPROTECTED]".Length)
+                    Script.BaseStream.Seek(-"[PASSPROTECTED]".Length, SeekOrigin.End);
+                if (Script.ReadToEnd() == "[PASSPROTECTED]")
+                {
+                    //Ask for password
+                    string pass = "";
+                    using (Inputbox inputBox = new Inputbox())
+                    {
+                        if (inputBox.Show(Owner, "Password protect", "Enter password", FormStartPosition.CenterParent, true) != DialogResult.OK)
+                            return 0;
+                        pass = inputBox.Value;
+                        if (pass.Length == 0)
+                            return 0;
+                    }
+
+                    //Calculate Decryption Key
+                    for (Int32 i = 0; i < pass.Length; i++)
+                    {
+                        DecKey += pass[i];
+                        DecKey ^= (uint)(pass[i]) << i;
+                    }
+
+                    ProtectedPass = (Int32)Script.BaseStream.Length - "[PASSPROTECTED]".Length;
+                }
+            }
+
+            Encryption encryption = new Encryption(DecKey);
+
+            if (encryption.DecryptFile(ref ScriptSource, Path.GetFullPath(ScriptPath), ProtectedPass) == false)
+            {
+                if (Commandline == false)
+                    MessageBox.Show(Owner, "An error occurred while trying to load the Script.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                else
+                    Console.WriteLine("ERROR: An error occurred while trying to load the Script.");
+                return -1;
+            }
+
+            //Verify that password is correct (Content should not be crypted)
+            int UnreadableChars = 0;
+            bool SomeCharactersLessThan4Found = false;
+            for (Int32 i = 0; i < ScriptSource.Length; i++)
+            {
+                if (ScriptSource[i] < 4)
+                    SomeCharactersLessThan4Found = true;
+                if (ScriptSource[i] > 127)
+                    UnreadableChars += 1;
+            }
+            if ((UnreadableChars) > (ScriptSource.Length / 4) && !ScriptSource.Contains("@ALTELIX") && !ScriptSource.Contains("RUN"))
+                SomeCharactersLessThan4Found = true;
+
+            if (SomeCharactersLessThan4Found == true)
+            {
+                if (Commandline == false)
+                    MessageBox.Show(Owner, "Unable to decrypt file properly.", "Decryption error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                else
+                    Console.WriteLine("ERROR: Unable to decrypt file properly");
+                return -1;
+            }
+            return 1;
         }
 
 

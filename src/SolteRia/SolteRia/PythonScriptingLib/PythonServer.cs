@@ -270,6 +270,8 @@ namespace SolteRia.PythonScriptingLib
             Data = new byte[response.Length + 1];
             System.Text.Encoding.ASCII.GetBytes(response, 0, response.Length, Data, 0);
             Data[response.Length] = 0;
+            PacketType = ePacketType.SERIAL_RESPONSE;
+            Length = (UInt16)(2 * sizeof(ushort) + Data.Length);
         }
 
         public void DecodePacket_Print(out string Text, out string Color)
