@@ -832,8 +832,8 @@ namespace CIE1976chartLib
                 bool flagRedraw = false;
                 if (Zoom_P1 != Zoom_P2 && Zoom_P2 != Point.Empty && Math.Abs(Zoom_P1.X - Zoom_P2.X) >= 5 && Math.Abs(Zoom_P1.Y - Zoom_P2.Y) >= 5)
                 {
-                    float diff0 = Zoom_ScaleFactor == 1D ? 0.8f : GraphData_Upend - GraphData_Upini;
-                    float diff1 = Zoom_ScaleFactor == 1D ? 0.9f : GraphData_Vpend - GraphData_Vpini;
+                    float diff0 = Zoom_ScaleFactor == 1D ? 0.7f : GraphData_Upend - GraphData_Upini;
+                    float diff1 = Zoom_ScaleFactor == 1D ? 0.7f : GraphData_Vpend - GraphData_Vpini;
                     float W1 = Zoom_ScaleFactor == 1D ? 0 : GraphData_Upini;
                     float W2 = Zoom_ScaleFactor == 1D ? 0 : GraphData_Vpini;
 
@@ -844,7 +844,7 @@ namespace CIE1976chartLib
                     GraphData_Vpend = W2 + diff1 * ((Graph_Ypos + Graph_Height - Math.Min(Zoom_P1.Y, Zoom_P2.Y)) / Graph_Height);
 
                     flagRedrawbmpDiagram = true;
-                    Zoom_ScaleFactor = (GraphData_Vpend - GraphData_Upini) / 0.7f;
+                    Zoom_ScaleFactor = (GraphData_Upend - GraphData_Upini) / 0.7f;
                     flagRedraw = true;
                 }
                 Zoom_P1 = Point.Empty;
@@ -1617,6 +1617,8 @@ namespace CIE1976chartLib
             {
                 //Force appending a new marker
                 AddNewMarker(up, vp, Name, Enabled, MarkerColor);
+                Label NewMarker = Markers[Markers_Count - 1];
+                sMarker NewMarker_Pos = Markers_Pos[Markers_Count - 1];
                 //Shift the following markers
 
                 for (int i = Markers_Count - 1; i > Index; i -= 1)
@@ -1624,6 +1626,8 @@ namespace CIE1976chartLib
                     Markers[i] = Markers[i - 1];
                     Markers_Pos[i] = Markers_Pos[i - 1];
                 }
+                Markers[Index] = NewMarker;
+                Markers_Pos[Index] = NewMarker_Pos;
             }
             else //Append as last marker
             {
@@ -1680,7 +1684,7 @@ namespace CIE1976chartLib
 
         public void EditMarker(int Index, float up, float vp)
         {
-            EditMarker(Index, up, vp, this.Name, Markers_Pos[Index].Enabled);
+            EditMarker(Index, up, vp, Markers_Pos[Index].Name, Markers_Pos[Index].Enabled);
 
         }
         public void EditMarker(int Index, float up, float vp, string Name)
@@ -1971,9 +1975,9 @@ namespace CIE1976chartLib
 
         private float GetWavelength(float X, float Y)
         {
-            float angle = Convert.ToSingle(Math.Round(Math.Atan((Y - (float)0.33333334) / (X - (float)0.33333334)), 5));
-            if (X < (float)0.21052632)
-                angle = angle + Convert.ToSingle(Math.PI);
+            float angle = Convert.ToSingle(Math.Round(Math.Atan((Y - (float)0.47368421) / (X - (float)0.21052632)), 5));
+            if (X > (float)0.21052632)
+                angle = angle + Convert.ToSingle(Y < (float)0.47368421 ? Math.PI : -Math.PI);
 
             if (angle >= aDiag[0] || angle <= aDiag[aDiag.Length - 1])
             {

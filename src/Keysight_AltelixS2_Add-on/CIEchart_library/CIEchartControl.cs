@@ -1698,12 +1698,16 @@ namespace CIEchartLib
             if (Index < (Markers_Count - 1))
             {
                 AddNewMarker(x, y, Enabled, Name, MarkerColor);
+                Label NewMarker = Markers[Markers_Count - 1];
+                sMarker NewMarker_Pos = Markers_Pos[Markers_Count - 1];
 
                 for (int k = (Markers_Count - 1); k > Index; k--)
                 {
                     Markers[k] = Markers[k - 1];
                     Markers_Pos[k] = Markers_Pos[k - 1];
                 }
+                Markers[Index] = NewMarker;
+                Markers_Pos[Index] = NewMarker_Pos;
             }
             else
             {
