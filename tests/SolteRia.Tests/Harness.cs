@@ -62,12 +62,12 @@ namespace SolteRia.Tests
         public void Ui(Action a) => marshal.Invoke(a);
         public void Post(Action a) => marshal.BeginInvoke(a);
 
-        public static void Poll(Func<bool> condition, int timeoutMs = 15000)
+        public static void Poll(Func<bool> condition, int timeoutMs = 15000, Func<string> state = null)
         {
             var sw = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out waiting");
+                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out waiting; " + state?.Invoke());
                 Thread.Sleep(50);
             }
         }
@@ -91,6 +91,40 @@ namespace SolteRia.Tests
             return text;
         }
 
+        /// <summary>Answers the next file dialog (Mono's own) with the given path</summary>
+        public void AnswerFileDialog(string path)
+        {
+            Form dialog = WaitForm("DialogForm");
+            Ui(() =>
+            {
+                object fileDialog = Get(dialog, "owner");
+                ((ComboBox)Get(fileDialog, "fileNameComboBox")).Text = path;
+                Call(fileDialog, "OnClickOpenSaveButton", null, EventArgs.Empty);
+            });
+        }
+
+        /// <summary>Types a value in the next Inputbox and presses OK</summary>
+        public void AnswerInputbox(string value)
+        {
+            Form box = WaitForm("Inputbox");
+            Ui(() =>
+            {
+                box.Controls.OfType<TextBox>().First().Text = value;
+                box.DialogResult = DialogResult.OK;
+            });
+        }
+
+        public static string TempFile(string name, string contents = null)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "solteria-tests", name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (File.Exists(path))
+                File.Delete(path);
+            if (contents != null)
+                File.WriteAllText(path, contents);
+            return path;
+        }
+
         // ----- reflection on the program's own private members
 
         public static object Get(object o, string name)
@@ -107,8 +141,13 @@ namespace SolteRia.Tests
         public static void Set(object o, string name, object value) =>
             o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
-        public static object Call(object o, string name, params object[] args) =>
-            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+        public static object Call(object o, string name, params object[] args)
+        {
+            Type t = o.GetType();
+            while (t.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) == null)
+                t = t.BaseType;
+            return t.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).Invoke(o, args);
+        }
 
         public static T Field<T>(object form, string name) => (T)Get(form, name);
 
@@ -148,11 +187,19 @@ namespace SolteRia.Tests
 
         public void Close(frmMain main)
         {
-            Ui(() =>
+            Post(() =>
             {
                 if (Field<ToolStripButton>(main, "btnDisconnect").Visible)
                     Call(main, "btnDisconnect_Click", null, EventArgs.Empty);
                 main.Close();
+            });
+            PollUi(() => main.IsDisposed);
+
+            // One main window per run in the program: its receive timer and port monitor go with it
+            Ui(() =>
+            {
+                Global.timerRx.Tick -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), main, "timerRx_GUI_Tick");
+                Field<System.Windows.Forms.Timer>(main, "timerPortCountMonitor").Stop();
             });
         }
     }
