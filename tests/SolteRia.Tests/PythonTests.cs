@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using System.Windows.Forms;
+using SolteRia.PythonScriptingLib;
+using Xunit;
+
+namespace SolteRia.Tests
+{
+    /// <summary>
+    /// The code refuses Python on Linux; tests reach its Windows branch by setting Global.isWindows.
+    /// </summary>
+    [Collection("App")]
+    public class PythonTests
+    {
+        private readonly Harness h;
+        public PythonTests(Harness harness) { h = harness; }
+
+        /// <summary>Runs a script the way frmMain.RunScript does on Linux (receive timer off), with the Windows branch</summary>
+        private int Run(frmMain main, string script, Action whileRunning = null)
+        {
+            int result = int.MinValue;
+            h.Post(() =>
+            {
+                Global.timerRx.Enabled = false;
+                Global.isWindows = true;
+                try { result = Global.RunPythonScript(main, script, main.ScriptPrintToOutput, main.ScriptClearOutput, false, true, true); }
+                finally { Global.isWindows = false; Global.timerRx.Enabled = true; }
+            });
+            whileRunning?.Invoke();
+            Harness.Poll(() => result != int.MinValue, 30000);
+            return result;
+        }
+
+        [Fact]
+        public void ScriptPrintsRunsGetSerialAndPlotsOnTheCie1931Window()
+        {
+            frmMain main = h.StartMain();
+            try
+            {
+                h.Connect(main);
+                string script = Harness.TempFile("template.py",
+                    "import clr\n" +
+                    "clr.AddReference('System.Windows.Forms')\n" +
+                    "from System.Windows.Forms import Application\n" +
+                    "Altelix.Cls()\n" +
+                    "Altelix.Print('Hello World', 'GREEN')\n" +
+                    "Altelix.Print('SN=' + Altelix.Run(\"GETSERIAL\"))\n" +
+                    "Altelix.CIE1931_Plot(0.3, 0.4)\n" +
+                    "chart = Application.OpenForms['frmCIE_Script'].Controls['CIE1931ctrl']\n" +
+                    "Altelix.Print('marker=%.1f,%.1f' % (chart.GetMarker(0).x, chart.GetMarker(0).y))\n");
+
+                Assert.Equal(0, Run(main, script));
+                string log = h.Log(main);
+                Assert.Contains("Hello World", log);
+                Assert.Contains("SN=" + Harness.Serial, log);
+                Assert.Contains("marker=0.3,0.4", log);
+            }
+            finally { h.Close(main); }
+        }
+
+        [Fact]
+        public void ScriptErrorIsReportedWithItsLine()
+        {
+            frmMain main = h.StartMain();
+            try
+            {
+                h.Connect(main);
+                string message = null;
+                int result = Run(main, Harness.TempFile("error.py", "Altelix.Print('before')\nundefined_function()\n"), () => message = h.AnswerMessageBox(DialogResult.OK));
+                Assert.Equal(-1, result);
+                Assert.Contains("line 2", message);
+
+                Assert.Equal(99, Run(main, Harness.TempFile("quit.py", "import sys\nAltelix.Quit()\nsys.exit(0)\nAltelix.Print('after exit')\n")));
+                Assert.DoesNotContain("after exit", h.Log(main));
+            }
+            finally { h.Close(main); }
+        }
+
+        [Fact]
+        public void EncryptedPythonScriptRuns()
+        {
+            frmMain main = h.StartMain();
+            try
+            {
+                h.Connect(main);
+                string encrypted = Harness.TempFile("secret.pye");
+                string source = "Altelix.Print('decrypted ' + Altelix.Run('GETSERIAL'))\n";
+                new Encryption(8260).EncryptFile(ref source, encrypted);
+
+                Assert.Equal(0, Run(main, encrypted));
+                Assert.Contains("decrypted " + Harness.Serial, h.Log(main));
+            }
+            finally { h.Close(main); }
+        }
+
+        private static byte[] Packet(int type, string text)
+        {
+            byte[] data = Encoding.ASCII.GetBytes(text);
+            int length = data.Length + 4;
+            var packet = new List<byte> { (byte)(type >> 8), (byte)type, (byte)(length >> 8), (byte)length };
+            packet.AddRange(data);
+            return packet.ToArray();
+        }
+
+        [Fact]
+        public void RelayServerRunsSerialCommandsAndPrints()
+        {
+            frmMain main = h.StartMain();
+            try
+            {
+                h.Connect(main);
+                h.Ui(() => Global.timerRx.Enabled = false);
+                var printed = new List<string>();
+                var server = new PythonServer(new PythonScripting(null, (text, colour) => { lock (printed) printed.Add(colour.Name + ":" + text); }, null, false, true, true));
+                server.Start();
+                try
+                {
+                    using (var client = new TcpClient("127.0.0.1", 31980))
+                    {
+                        NetworkStream stream = client.GetStream();
+                        byte[] command = Packet((int)cPacketData.ePacketType.SERIAL_COMMAND, "GETSERIAL");
+                        stream.Write(command, 0, command.Length);
+
+                        var answer = new byte[64];
+                        stream.ReadTimeout = 10000;
+                        int read = stream.Read(answer, 0, answer.Length);
+                        var packet = new cPacketData();
+                        packet.fromByteArray(answer, read);
+                        Assert.Equal(cPacketData.ePacketType.SERIAL_RESPONSE, packet.PacketType);
+                        Assert.Equal(read, packet.Length);
+                        Assert.StartsWith(Harness.Serial, packet.DecodePacket_SerialCommand());
+
+                        byte[] print = Packet((int)cPacketData.ePacketType.PRINT, "RED;from the client");
+                        stream.Write(print, 0, print.Length);
+                        Harness.Poll(() => { lock (printed) return printed.Contains("Red:from the client"); });
+                    }
+                }
+                finally { server.Dispose(); h.Ui(() => Global.timerRx.Enabled = true); }
+            }
+            finally { h.Close(main); }
+        }
+    }
+}
