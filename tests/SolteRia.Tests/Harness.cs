@@ -24,12 +24,17 @@ namespace SolteRia.Tests
 
         public Harness()
         {
-            device = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + Port + " --serial " + Serial) { UseShellExecute = false });
+            // Each run starts from the program's default settings
+            if (File.Exists("/etc/altelix/terminal/settings.ini"))
+                File.Delete("/etc/altelix/terminal/settings.ini");
+
+            device = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + Port + " --serial " + Serial + " --hw \"Altelix 5-F\"") { UseShellExecute = false });
             Poll(() => File.Exists(Port), 10000);
 
             var ready = new ManualResetEvent(false);
             ui = new Thread(() =>
             {
+                Application.ThreadException += (s, e) => Console.WriteLine("UI thread exception: " + e.Exception);
                 marshal = new Control();
                 marshal.CreateControl();
                 ready.Set();
@@ -78,9 +83,12 @@ namespace SolteRia.Tests
         public Form WaitForm(string name, int timeoutMs = 15000)
         {
             Form found = null;
-            PollUi(() => (found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => (f.Name == name || f.GetType().Name == name) && f.Visible)) != null, timeoutMs);
+            Poll(() => Ui(() => (found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => (f.Name == name || f.GetType().Name == name) && f.Visible)) != null), timeoutMs,
+                OpenForms);
             return found;
         }
+
+        private string OpenForms() => Ui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Name + " '" + f.Text + "'")));
 
         /// <summary>Answers the next message box with the given result; returns its text</summary>
         public string AnswerMessageBox(DialogResult result)
@@ -156,8 +164,10 @@ namespace SolteRia.Tests
         /// <summary>Opens the main window and waits until detection has listed the stand-in device</summary>
         public frmMain StartMain()
         {
-            frmMain main = Ui(() => { var f = new frmMain(); f.Show(); return f; });
-            PollUi(() => Field<ToolStripComboBox>(main, "lstPorts").Items.Cast<object>().Any(i => i.ToString().Contains(Port)) && !(bool)Get(main, "DetectionInProgress"), 30000);
+            frmMain main = null;
+            Post(() => { var f = new frmMain(); main = f; f.Show(); });   // Shown may open a modal dialog
+            Poll(() => main != null);
+            Poll(() => Ui(() => Field<ToolStripComboBox>(main, "lstPorts").Items.Cast<object>().Any(i => i.ToString().Contains(Port)) && !(bool)Get(main, "DetectionInProgress")), 30000, OpenForms);
             return main;
         }
 
@@ -195,9 +205,11 @@ namespace SolteRia.Tests
             });
             PollUi(() => main.IsDisposed);
 
-            // One main window per run in the program: its receive timer and port monitor go with it
+            // One main window per run in the program: its windows, receive timer and port monitor go with it
             Ui(() =>
             {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    form.Dispose();
                 Global.timerRx.Tick -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), main, "timerRx_GUI_Tick");
                 Field<System.Windows.Forms.Timer>(main, "timerPortCountMonitor").Stop();
             });
