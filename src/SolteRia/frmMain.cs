@@ -751,7 +751,7 @@ namespace SolteRia
 
 			if (PortID >= 0)
 			{
-				lstPorts.SelectedIndex = PortID;
+				lstPorts.SelectedIndex = Math.Max(0, lstPorts.Items.IndexOf(GetDevicePortDescription(PortID)));
 				if (Global.Device_PortID != -1 && PortID != Global.Device_PortID)
 					btnDisconnect.PerformClick();
 				

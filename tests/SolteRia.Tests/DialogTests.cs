@@ -34,7 +34,7 @@ namespace SolteRia.Tests
                     devices.SelectedIndex = devices.Items.Cast<object>().ToList().FindIndex(d => d.ToString().Contains(Harness.Port + " - SN:" + Harness.Serial));
                     Harness.Call(picker, "btnOK_Click", null, EventArgs.Empty);
                 });
-                Harness.Poll(() => h.Log(main).Contains("picked") && h.Log(main).Contains("GETSERIAL" + Environment.NewLine + Harness.Serial));
+                Harness.Poll(() => h.Log(main).Contains("picked") && h.Log(main).Contains("GETSERIAL" + Environment.NewLine + Harness.Serial), 15000, () => h.Log(main) + " | " + h.Ui(() => Harness.Field<ToolStripStatusLabel>(main, "lblStatus").Text));
             }
             finally { h.Close(main); }
         }
