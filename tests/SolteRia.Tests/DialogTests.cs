@@ -145,8 +145,8 @@ namespace SolteRia.Tests
             }
             finally
             {
-                h.Close(main);
-                Process.Start("umount", drive).WaitForExit();
+                try { h.Close(main); }
+                finally { Process.Start("umount", drive).WaitForExit(); }
             }
         }
     }
