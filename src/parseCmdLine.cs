@@ -34,7 +34,13 @@ namespace SolteRia
             // Try to execute script in the parameters specified by user in the command line
             // https://msdn.microsoft.com/en-us/library/bb386035.aspx
 
-            if (args.Count() > 0)
+            if (args.Contains("-help") || args.Contains("/help") || args.Contains("-sn"))
+            {
+                // Parameters that only the console mode knows: run without a window
+                ExecuteApp = false;
+                ConsoleMain(args);
+            }
+            else if (args.Count() > 0)
             {
                 bool oneArgOnly = false;
 

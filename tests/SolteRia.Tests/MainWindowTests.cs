@@ -25,6 +25,21 @@ namespace SolteRia.Tests
         }
 
         [Fact]
+        public void ConsoleModeRunsAScriptOnTheDeviceWithTheSerialNumber()
+        {
+            string script = Harness.TempFile("console.fcs", "@ALTELIX SCRIPT\nRUN \"GETNFIB\"\nRUN \"GETSERIAL\"\nEND\n");
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolteRia.exe") + "\" -sn " + Harness.Serial + " -script " + script)
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var console = System.Diagnostics.Process.Start(start))
+            {
+                string output = console.StandardOutput.ReadToEnd();
+                Assert.True(console.WaitForExit(30000));
+                Assert.Contains("GETNFIB\n20", output.Replace("\r", ""));
+                Assert.Contains("GETSERIAL\n" + Harness.Serial, output.Replace("\r", ""));
+            }
+        }
+
+        [Fact]
         public void LogIsSavedToAFileAndCleared()
         {
             frmMain main = h.StartMain();
