@@ -533,7 +533,6 @@ namespace SolteRia
                     Global.Device_Hw = Global.AvailableDevices[i].HwDescriptor;
                     Global.Device_SN = Global.AvailableDevices[i].SN;
                     Global.Device_Baudrate = Global.AvailableDevices[i].BaudRate;
-                    Global.Device_Baudrate = baudrate;
                     Global.DevEORF = Global.AvailableDevices[i].EORF;
 
                     if (SN.Length > 0)
@@ -543,8 +542,9 @@ namespace SolteRia
                         baudrate = Global.AvailableDevices[i].BaudRate;
                     }
 
-                    if (Global.Comm.OpenPort(Global.AvailableDevices[i].PortName, baudrate) == true)
+                    if (Global.Comm.OpenPort(Global.AvailableDevices[i].PortName, ref baudrate) == true)
                     {
+                        Global.Device_Baudrate = baudrate;
                         if (SN.Length == 0)
                         {
                             Global.Device_Hw = Global.GetHardwareType(ref Global.Comm);

@@ -118,7 +118,7 @@ namespace SolteRia
 					if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", "Terminal", "sessions")))
 						Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", "Terminal", "sessions"));
 				}
-				Global.AppData = Global.isWindows ? Path.Combine(Global.AppData, "Altelix", "Terminal") : Path.Combine(Global.AppData, "altelix", "Terminal".ToLower());
+				Global.AppData = Directory.Exists(Path.Combine(Global.AppData, "Altelix", "Terminal")) ? Path.Combine(Global.AppData, "Altelix", "Terminal") : Path.Combine(Global.AppData, "altelix", "Terminal".ToLower());
 			}
 
 			//  *************
@@ -269,6 +269,7 @@ namespace SolteRia
 						Global.sDevice D = new Global.sDevice();
 						D.PortName = Global.Comm.PortsAvailable[i].Name;
 						D.HwDescriptor = "";
+						D.SN = "";
 						D.BaudRate = Global.Device_Baudrate;
 						Global.AvailableDevices.Add(D);
 					}
@@ -493,6 +494,7 @@ namespace SolteRia
 				D.Status = Global.eDeviceStatus.DETECTING;
 				D.PortName = Global.Comm.PortsAvailable[i].Name;
 				D.HwDescriptor = "";
+				D.SN = "";
 				D.BaudRate = 0;
 				Global.AvailableDevices.Add(D);
 			}
@@ -1076,12 +1078,12 @@ namespace SolteRia
 			//  **********************
 			if (!(Global.DeviceDetection == true) || Global.StartUpPort.Length > 0)
 			{
-				Global.DetectDevice(lstPorts.SelectedIndex);
+				Global.DetectDevice(Global.Device_PortID);
 
-				if (Global.AvailableDevices[lstPorts.SelectedIndex].HwDescriptor == "")
+				if (Global.AvailableDevices[Global.Device_PortID].HwDescriptor == "")
 				{
 					this.Cursor = Cursors.Default;
-					MessageBox.Show(this, "Unable to identify a valid Altelix device connected to " + Global.AvailableDevices[lstPorts.SelectedIndex].PortName, "Detection error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					MessageBox.Show(this, "Unable to identify a valid Altelix device connected to " + Global.AvailableDevices[Global.Device_PortID].PortName, "Detection error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					goto early_out;
 				}
 			}

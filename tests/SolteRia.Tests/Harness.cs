@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -10,15 +11,18 @@ using Xunit;
 namespace SolteRia.Tests
 {
     /// <summary>
-    /// One UI thread for the whole run, and the stand-in device on /dev/ttyUSB9 (serial 4321).
+    /// One UI thread for the whole run, the stand-in device on /dev/ttyUSB9 (serial 4321), and a
+    /// serial peer that is no Altelix device on /dev/ttyUSB8 (the same stand-in with another hardware string).
     /// </summary>
     public sealed class Harness : IDisposable
     {
         public const string Port = "/dev/ttyUSB9";
         public const string Serial = "4321";
+        public const string OtherPort = "/dev/ttyUSB8";
+        public const string OtherSerial = "8765";
         public static readonly string Root = FindRoot();
 
-        private readonly Process device;
+        private readonly Process device, other;
         private readonly Thread ui;
         private Control marshal;
 
@@ -29,7 +33,8 @@ namespace SolteRia.Tests
                 File.Delete("/etc/altelix/terminal/settings.ini");
 
             device = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + Port + " --serial " + Serial + " --hw \"Altelix 5-F\"") { UseShellExecute = false });
-            Poll(() => File.Exists(Port), 10000);
+            other = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + OtherPort + " --serial " + OtherSerial + " --hw \"Generic meter\"") { UseShellExecute = false });
+            Poll(() => File.Exists(Port) && File.Exists(OtherPort), 10000);
 
             var ready = new ManualResetEvent(false);
             ui = new Thread(() =>
@@ -49,8 +54,9 @@ namespace SolteRia.Tests
         public void Dispose()
         {
             try { Ui(() => Application.ExitThread()); } catch { }
-            try { device.Kill(); } catch { }
-            try { File.Delete(Port); } catch { }
+            foreach (Process standIn in new[] { device, other })
+                try { standIn.Kill(); } catch { }
+            try { File.Delete(Port); File.Delete(OtherPort); } catch { }
         }
 
         private static string FindRoot()
@@ -77,7 +83,7 @@ namespace SolteRia.Tests
             }
         }
 
-        public void PollUi(Func<bool> condition, int timeoutMs = 15000) => Poll(() => Ui(condition), timeoutMs);
+        public void PollUi(Func<bool> condition, int timeoutMs = 15000) => Poll(() => Ui(condition), timeoutMs, OpenForms);
 
         /// <summary>Waits for an open form whose type name or Name is given</summary>
         public Form WaitForm(string name, int timeoutMs = 15000)
@@ -88,7 +94,7 @@ namespace SolteRia.Tests
             return found;
         }
 
-        private string OpenForms() => Ui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Name + " '" + f.Text + "'")));
+        public string OpenForms() => Ui(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Name + " '" + f.Text + "'")));
 
         /// <summary>Answers the next message box with the given result; returns its text</summary>
         public string AnswerMessageBox(DialogResult result)
@@ -133,6 +139,31 @@ namespace SolteRia.Tests
             return path;
         }
 
+        /// <summary>Starts the built program as a user would; lines it prints are added to output</summary>
+        public static Process StartProgram(string arguments, StringBuilder output)
+        {
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolteRia.exe") + "\" " + arguments)
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true };
+            Process program = Process.Start(start);
+            program.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data.Replace("\r", "")).Append('\n'); };
+            program.BeginOutputReadLine();
+            return program;
+        }
+
+        /// <summary>Waits for the program to end by itself and returns what it printed</summary>
+        public static string WaitForEnd(Process program, StringBuilder output)
+        {
+            bool ended = program.WaitForExit(30000);
+            if (!ended)
+                program.Kill();
+            program.WaitForExit();
+            lock (output)
+            {
+                Assert.True(ended, "the program did not end; it printed: " + output);
+                return output.ToString();
+            }
+        }
+
         // ----- reflection on the program's own private members
 
         public static object Get(object o, string name)
@@ -171,26 +202,33 @@ namespace SolteRia.Tests
             return main;
         }
 
-        public void Connect(frmMain main)
+        /// <summary>Picks the port in the port list and presses Connect; answerLater for a connection that asks</summary>
+        public void Connect(frmMain main, string port = Port, bool answerLater = false)
         {
-            Ui(() =>
+            Action connect = () =>
             {
                 var ports = Field<ToolStripComboBox>(main, "lstPorts");
-                ports.SelectedIndex = ports.Items.Cast<object>().ToList().FindIndex(i => i.ToString().Contains(Port));
+                ports.SelectedIndex = ports.Items.Cast<object>().ToList().FindIndex(i => i.ToString().Contains(port));
                 Call(main, "btnConnect_Click", null, EventArgs.Empty);
-            });
-            Assert.True(Ui(() => Field<ToolStripButton>(main, "btnDisconnect").Visible), Ui(() => Field<ToolStripStatusLabel>(main, "lblStatus").Text));
+            };
+            Post(connect);
+            if (!answerLater)
+                PollUi(() => main.Enabled && Field<ToolStripButton>(main, "btnDisconnect").Visible);
         }
 
-        /// <summary>Types a command in the command box and presses Enter</summary>
-        public void Type(frmMain main, string command)
+        /// <summary>Types a command in the command box and presses Enter; answerLater for a command that asks</summary>
+        public void Type(frmMain main, string command, bool answerLater = false)
         {
-            Ui(() =>
+            Action type = () =>
             {
                 var box = Field<TextBox>(main, "txtCommand");
                 box.Text = command;
                 Call(main, "txtCommand_KeyPress", box, new KeyPressEventArgs('\r'));
-            });
+            };
+            if (answerLater)
+                Post(type);
+            else
+                Ui(type);
         }
 
         public string Log(frmMain main) => Ui(() => Field<RichTextBox>(main, "txtLog").Text);

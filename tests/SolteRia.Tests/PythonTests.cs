@@ -31,7 +31,7 @@ namespace SolteRia.Tests
                 finally { Global.isWindows = false; Global.timerRx.Enabled = true; }
             });
             whileRunning?.Invoke();
-            Harness.Poll(() => result != int.MinValue, 30000);
+            Harness.Poll(() => result != int.MinValue, 30000, h.OpenForms);
             return result;
         }
 
@@ -95,6 +95,47 @@ namespace SolteRia.Tests
                 Assert.Contains("decrypted " + Harness.Serial, h.Log(main));
             }
             finally { h.Close(main); }
+        }
+
+        [Fact]
+        public void FcsScriptSavedAsPythonRunsWithTheAltelixApi()
+        {
+            frmMain main = h.StartMain();
+            try
+            {
+                h.Connect(main);
+                string log = Harness.TempFile("converted.log");
+                string source = Harness.TempFile("convert.fcs", "@ALTELIX SCRIPT\n" +
+                    "LOGON \"" + log + "\"\nEMPTYLOG\nLOG \"converted line\"\nLOGOFF\nDELAY 0\nDELAYMS 10\n" +
+                    "SERIALOPEN \"" + Harness.OtherPort + "\", 57600, 0, 8, 0, 1\n" +
+                    "SERIALSEND \"" + Harness.OtherPort + "\", \"GETSERIAL\"\n" +
+                    "SERIALWAITFORRESPONSE \"" + Harness.OtherPort + "\", \"*" + Harness.OtherSerial + "\", 2000, \"PRINT\", \"PRINT\"\n" +
+                    "SERIALCLOSE \"" + Harness.OtherPort + "\"\n" +
+                    "RUN \"BUSGET" + Harness.Serial + "\"\n");
+                string converted = Harness.TempFile("convert.py");
+
+                // The editor's Save As from .fcs to .py converts the script
+                frmScriptEditor editor = h.Ui(() =>
+                {
+                    Harness.Call(main, "btnEditScript_Click", null, EventArgs.Empty);
+                    var e = (frmScriptEditor)Harness.Get(main, "ScriptEditor");
+                    e.OpenScript(source);
+                    return e;
+                });
+                h.Post(() => Harness.Call(editor, "btnMenu_SaveAs_Click", null, EventArgs.Empty));
+                h.AnswerFileDialog(converted);
+                h.PollUi(() => editor.Enabled && File.Exists(converted));
+                h.Ui(() => editor.Close());
+
+                Assert.Equal(0, Run(main, converted));
+                Assert.Contains(Harness.OtherSerial, h.Log(main));
+                Assert.Contains("converted line", File.ReadAllText(log));
+
+                // Altelix.Run('BUSGET<serial>') hands the bus to that device, as the typed command does
+                Assert.True(Global.DaisyChainEnabled);
+                Assert.Equal(Harness.Serial, Global.DaisyChainSN);
+            }
+            finally { Global.DaisyChainEnabled = false; Global.DaisyChainSN = ""; h.Close(main); }
         }
 
         private static byte[] Packet(int type, string text)

@@ -1592,7 +1592,7 @@ namespace SolteRia
                                     clsComm.sCommResponse Response;
 
                                     //Verify device commands that need some special attention
-                                    if (TxtRun == "BUSFREE" || TxtRun == "BUSGET")
+                                    if (TxtRun == "BUSFREE" || TxtRun.Contains("BUSGET"))
                                     {
                                         if (TxtRun == "BUSFREE")
                                         {
@@ -2323,12 +2323,12 @@ namespace SolteRia
                                 System.Windows.Forms.MessageBox.Show(String.Format((String)Parameters[Parameters.Count - 2], ScriptSource, ScriptLine), "Syntax error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 return false;
                             }
-                            PythonOutputText += "Altelix.Log(" + Parameters[0] + ")" + Environment.NewLine;
+                            PythonOutputText += "Altelix.Log('" + Parameters[0] + "')" + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "EMPTYLOG")
                         {
-                            PythonOutputText += "Altelix.EmtyLog()" + Environment.NewLine;
+                            PythonOutputText += "Altelix.EmptyLog()" + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "PRINTTIME")
@@ -2379,7 +2379,7 @@ namespace SolteRia
                                 System.Windows.Forms.MessageBox.Show(String.Format((String)Parameters[Parameters.Count - 2], ScriptSource, ScriptLine), "Syntax error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 return false;
                             }
-                            PythonOutputText += "Altelix.Delay('" + (int)Parameters[0] + "')" + Environment.NewLine;
+                            PythonOutputText += "Altelix.Delay(" + (int)Parameters[0] + ")" + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "DELAYMS")
@@ -2390,7 +2390,7 @@ namespace SolteRia
                                 System.Windows.Forms.MessageBox.Show(String.Format((String)Parameters[Parameters.Count - 2], ScriptSource, ScriptLine), "Syntax error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 return false;
                             }
-                            PythonOutputText += "Altelix.Delayms('" + (int)Parameters[0] + "')" + Environment.NewLine;
+                            PythonOutputText += "Altelix.Delayms(" + (int)Parameters[0] + ")" + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "SERIALOPEN")
@@ -2413,7 +2413,7 @@ namespace SolteRia
                                 System.Windows.Forms.MessageBox.Show(String.Format((String)Parameters[Parameters.Count - 2], ScriptSource, ScriptLine), "Syntax error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 return false;
                             }
-                            PythonOutputText += "Altelix.SerialOpen('" + (string)Parameters[0] + "', " + (int)Parameters[1] + ")" + Environment.NewLine;
+                            PythonOutputText += "Altelix.SerialSend('" + (string)Parameters[0] + "', '" + (string)Parameters[1] + "')" + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "SERIALWAITFORRESPONSE")
@@ -2430,12 +2430,12 @@ namespace SolteRia
 
                             if (Print_Responses == true)
                             {
-                                PythonOutputText += "resp = Altelix.SerialWaitForResponse('" + (string)Parameters[0] + "', '" + (int)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
+                                PythonOutputText += "resp = Altelix.SerialWaitForResponse('" + (string)Parameters[0] + "', '" + (string)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
                                 PythonOutputText += "Altelix.Print(resp)" + Environment.NewLine;
                             }
                             else
                             {
-                                PythonOutputText += "Altelix.SerialWaitForResponse('" + (string)Parameters[0] + "', '" + (int)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
+                                PythonOutputText += "Altelix.SerialWaitForResponse('" + (string)Parameters[0] + "', '" + (string)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
                             }
                             continue;
 

@@ -900,7 +900,7 @@ namespace SolteRia.PythonScriptingLib
             TimeoutError = false;
             SyntaxError = true;
 
-            if (command == "BUSFREE" || command == "BUSGET")
+            if (command == "BUSFREE" || command.Contains("BUSGET"))
             {
                 if (command == "BUSFREE")
                 {
