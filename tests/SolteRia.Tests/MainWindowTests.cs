@@ -239,13 +239,13 @@ namespace SolteRia.Tests
             }
             finally
             {
-                if (main != null)
-                    h.Close(main);
                 File.Delete(etc);
                 if (existed)
                     Directory.Move(aside, etc);
                 if (!fallbackExisted && Directory.Exists(fallback))
                     Directory.Delete(Path.GetDirectoryName(fallback), true);
+                if (main != null)
+                    h.Close(main);
             }
         }
 
