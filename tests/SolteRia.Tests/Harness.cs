@@ -32,8 +32,8 @@ namespace SolteRia.Tests
             if (File.Exists("/etc/altelix/terminal/settings.ini"))
                 File.Delete("/etc/altelix/terminal/settings.ini");
 
-            device = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + Port + " --serial " + Serial + " --hw \"Altelix 5-F\"") { UseShellExecute = false });
-            other = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + OtherPort + " --serial " + OtherSerial + " --hw \"Generic meter\"") { UseShellExecute = false });
+            device = StartStandIn(Port, Serial, "Altelix 5-F");
+            other = StartStandIn(OtherPort, OtherSerial, "Generic meter");
             Poll(() => File.Exists(Port) && File.Exists(OtherPort), 10000);
 
             var ready = new ManualResetEvent(false);
@@ -58,6 +58,9 @@ namespace SolteRia.Tests
                 try { standIn.Kill(); } catch { }
             try { File.Delete(Port); File.Delete(OtherPort); } catch { }
         }
+
+        private static Process StartStandIn(string link, string serial, string hardware) =>
+            Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + link + " --serial " + serial + " --hw \"" + hardware + "\"") { UseShellExecute = false });
 
         private static string FindRoot()
         {
@@ -205,13 +208,12 @@ namespace SolteRia.Tests
         /// <summary>Picks the port in the port list and presses Connect; answerLater for a connection that asks</summary>
         public void Connect(frmMain main, string port = Port, bool answerLater = false)
         {
-            Action connect = () =>
+            Post(() =>
             {
                 var ports = Field<ToolStripComboBox>(main, "lstPorts");
                 ports.SelectedIndex = ports.Items.Cast<object>().ToList().FindIndex(i => i.ToString().Contains(port));
                 Call(main, "btnConnect_Click", null, EventArgs.Empty);
-            };
-            Post(connect);
+            });
             if (!answerLater)
                 PollUi(() => main.Enabled && Field<ToolStripButton>(main, "btnDisconnect").Visible);
         }
