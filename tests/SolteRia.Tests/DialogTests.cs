@@ -137,7 +137,6 @@ namespace SolteRia.Tests
                 });
                 h.Post(() => Harness.Call(portable, "btnOK_Click", null, EventArgs.Empty));
                 Assert.Contains("has been made portable", h.AnswerMessageBox(DialogResult.OK));
-                h.PollUi(() => portable.IsDisposed);   // its modal loop ends before the main window can close
 
                 string exe = Path.Combine(drive, "altelix-linux", "bin", Path.GetFileName(Application.ExecutablePath));
                 Assert.True(File.Exists(exe));

@@ -237,6 +237,7 @@ namespace SolteRia.Tests
 
         public void Close(frmMain main)
         {
+            PollUi(() => !Application.OpenForms.Cast<Form>().Any(f => f != main && f.Modal));   // a closing dialog's modal loop ends first
             Post(() =>
             {
                 if (Field<ToolStripButton>(main, "btnDisconnect").Visible)
