@@ -205,6 +205,16 @@ namespace SolteRia.Tests
             return main;
         }
 
+        /// <summary>Opens the script editor from the main window, with the script given if any</summary>
+        public frmScriptEditor OpenEditor(frmMain main, string script = null) => Ui(() =>
+        {
+            Call(main, "btnEditScript_Click", null, EventArgs.Empty);
+            var editor = (frmScriptEditor)Get(main, "ScriptEditor");
+            if (script != null)
+                editor.OpenScript(script);
+            return editor;
+        });
+
         /// <summary>Picks the port in the port list and presses Connect; answerLater for a connection that asks</summary>
         public void Connect(frmMain main, string port = Port, bool answerLater = false)
         {

@@ -115,13 +115,7 @@ namespace SolteRia.Tests
                 string converted = Harness.TempFile("convert.py");
 
                 // The editor's Save As from .fcs to .py converts the script
-                frmScriptEditor editor = h.Ui(() =>
-                {
-                    Harness.Call(main, "btnEditScript_Click", null, EventArgs.Empty);
-                    var e = (frmScriptEditor)Harness.Get(main, "ScriptEditor");
-                    e.OpenScript(source);
-                    return e;
-                });
+                frmScriptEditor editor = h.OpenEditor(main, source);
                 h.Post(() => Harness.Call(editor, "btnMenu_SaveAs_Click", null, EventArgs.Empty));
                 h.AnswerFileDialog(converted);
                 h.PollUi(() => editor.Enabled && File.Exists(converted));

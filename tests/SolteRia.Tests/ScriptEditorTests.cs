@@ -25,7 +25,7 @@ namespace SolteRia.Tests
             try
             {
                 h.Connect(main);
-                frmScriptEditor editor = h.Ui(() => { Harness.Call(main, "btnEditScript_Click", null, EventArgs.Empty); return (frmScriptEditor)Harness.Get(main, "ScriptEditor"); });
+                frmScriptEditor editor = h.OpenEditor(main);
 
                 h.Post(() => Harness.Call(editor, "btnMenu_New_Click", null, EventArgs.Empty));
                 Form type = h.WaitForm("frmScriptEditor_SelectType");
@@ -65,13 +65,7 @@ namespace SolteRia.Tests
                 h.Connect(main);
                 string source = Harness.TempFile("secret.fcs", "@ALTELIX SCRIPT\nPRINT \"decrypted\"\nRUN \"GETSERIAL\"\nEND\n");
                 string encrypted = Harness.TempFile("secret.fce");
-                frmScriptEditor editor = h.Ui(() =>
-                {
-                    Harness.Call(main, "btnEditScript_Click", null, EventArgs.Empty);
-                    var e = (frmScriptEditor)Harness.Get(main, "ScriptEditor");
-                    e.OpenScript(source);
-                    return e;
-                });
+                frmScriptEditor editor = h.OpenEditor(main, source);
 
                 h.Post(() => Harness.Call(editor, "btnMenu_SaveEncrypted_Click", null, EventArgs.Empty));
                 h.AnswerFileDialog(encrypted);
