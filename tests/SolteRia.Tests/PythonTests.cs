@@ -152,29 +152,34 @@ namespace SolteRia.Tests
                 var printed = new List<string>();
                 var server = new PythonServer(new PythonScripting(null, (text, colour) => { lock (printed) printed.Add(colour.Name + ":" + text); }, null, false, true, true));
                 server.Start();
+                var client = new TcpClient();
                 try
                 {
-                    using (var client = new TcpClient("127.0.0.1", 31980))
-                    {
-                        NetworkStream stream = client.GetStream();
-                        byte[] command = Packet((int)cPacketData.ePacketType.SERIAL_COMMAND, "GETSERIAL");
-                        stream.Write(command, 0, command.Length);
+                    client.Connect("127.0.0.1", 31980);
+                    NetworkStream stream = client.GetStream();
+                    byte[] command = Packet((int)cPacketData.ePacketType.SERIAL_COMMAND, "GETSERIAL");
+                    stream.Write(command, 0, command.Length);
 
-                        var answer = new byte[64];
-                        stream.ReadTimeout = 10000;
-                        int read = stream.Read(answer, 0, answer.Length);
-                        var packet = new cPacketData();
-                        packet.fromByteArray(answer, read);
-                        Assert.Equal(cPacketData.ePacketType.SERIAL_RESPONSE, packet.PacketType);
-                        Assert.Equal(read, packet.Length);
-                        Assert.StartsWith(Harness.Serial, packet.DecodePacket_SerialCommand());
+                    var answer = new byte[64];
+                    stream.ReadTimeout = 10000;
+                    int read = stream.Read(answer, 0, answer.Length);
+                    var packet = new cPacketData();
+                    packet.fromByteArray(answer, read);
+                    Assert.Equal(cPacketData.ePacketType.SERIAL_RESPONSE, packet.PacketType);
+                    Assert.Equal(read, packet.Length);
+                    Assert.StartsWith(Harness.Serial, packet.DecodePacket_SerialCommand());
 
-                        byte[] print = Packet((int)cPacketData.ePacketType.PRINT, "RED;from the client");
-                        stream.Write(print, 0, print.Length);
-                        Harness.Poll(() => { lock (printed) return printed.Contains("Red:from the client"); });
-                    }
+                    byte[] print = Packet((int)cPacketData.ePacketType.PRINT, "RED;from the client");
+                    stream.Write(print, 0, print.Length);
+                    Harness.Poll(() => { lock (printed) return printed.Contains("Red:from the client"); });
                 }
-                finally { server.Dispose(); h.Ui(() => Global.timerRx.Enabled = true); }
+                finally
+                {
+                    // The server goes before its client: a client closing first leaves the server's receive loop to show a socket error
+                    server.Dispose();
+                    client.Close();
+                    h.Ui(() => Global.timerRx.Enabled = true);
+                }
             }
             finally { h.Close(main); }
         }
