@@ -2204,16 +2204,16 @@ namespace SolteRia
 			else
 			{
 				ScriptRunRetVal = Global.RunFCSScript(this, scriptPath, ref txtLog, false, true, true, Global.Settings_PrintScriptInfo);
-				if (ScriptRunRetVal == 99)
-				{
-					Global.Comm.ClosePort();
+			}
+			if (ScriptRunRetVal == 99)
+			{
+				Global.Comm.ClosePort();
 
-					btnDisconnect.Visible = false;
-					btnConnect.Visible = true;
+				btnDisconnect.Visible = false;
+				btnConnect.Visible = true;
 
-					Application.Exit();
-					return true;
-				}
+				Application.Exit();
+				return true;
 			}
 
 			string X = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");

@@ -74,8 +74,14 @@ namespace SolteRia.Tests
                 Assert.Equal(-1, result);
                 Assert.Contains("line 2", message);
 
-                Assert.Equal(99, Run(main, Harness.TempFile("quit.py", "import sys\nAltelix.Quit()\nsys.exit(0)\nAltelix.Print('after exit')\n")));
-                Assert.DoesNotContain("after exit", h.Log(main));
+                // Altelix.Quit() ends the script there, then the program as FCS's QUIT does (the test keeps the window open)
+                bool programEnded = false;
+                h.Ui(() => main.FormClosing += (s, e) => { if (e.CloseReason == CloseReason.ApplicationExitCall) e.Cancel = programEnded = true; });
+                string quit = Harness.TempFile("quit.py", "Altelix.Print('before quit')\nAltelix.Quit()\nAltelix.Print('after quit')\n");
+                h.Ui(() => { Global.isWindows = true; try { main.RunScript_External(quit); } finally { Global.isWindows = false; } });
+                Assert.True(programEnded);
+                Assert.Contains("before quit", h.Log(main));
+                Assert.DoesNotContain("after quit", h.Log(main));
             }
             finally { h.Close(main); }
         }
@@ -106,7 +112,7 @@ namespace SolteRia.Tests
                 h.Connect(main);
                 string log = Harness.TempFile("converted.log");
                 string source = Harness.TempFile("convert.fcs", "@ALTELIX SCRIPT\n" +
-                    "LOGON \"" + log + "\"\nEMPTYLOG\nLOG \"converted line\"\nLOGOFF\nDELAY 0\nDELAYMS 10\n" +
+                    "LOGON \"" + log + "\"\nEMPTYLOG\nLOG \"converted line\"\nRUN \"GETSERIAL\"\nLOGOFF\nDELAY 0\nDELAYMS 10\n" +
                     "SERIALOPEN \"" + Harness.OtherPort + "\", 57600, 0, 8, 0, 1\n" +
                     "SERIALSEND \"" + Harness.OtherPort + "\", \"GETSERIAL\"\n" +
                     "SERIALWAITFORRESPONSE \"" + Harness.OtherPort + "\", \"*" + Harness.OtherSerial + "\", 2000, \"PRINT\", \"PRINT\"\n" +
@@ -124,6 +130,7 @@ namespace SolteRia.Tests
                 Assert.Equal(0, Run(main, converted));
                 Assert.Contains(Harness.OtherSerial, h.Log(main));
                 Assert.Contains("converted line", File.ReadAllText(log));
+                Assert.Contains(Harness.Serial, File.ReadAllText(log));   // a LOGON naming neither TX nor RX logs what is received
 
                 // Altelix.Run('BUSGET<serial>') hands the bus to that device, as the typed command does
                 Assert.True(Global.DaisyChainEnabled);

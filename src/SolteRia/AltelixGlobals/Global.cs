@@ -2306,6 +2306,8 @@ namespace SolteRia
                                         Rx = true;
                                 }
                             }
+                            else
+                                Rx = true;
 
                             PythonOutputText += "Altelix.LogOn('" + txtFile + "', " + Tx.ToString() + ", " + Rx.ToString() + ")" + Environment.NewLine;
                             continue;

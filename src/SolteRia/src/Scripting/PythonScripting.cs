@@ -139,6 +139,7 @@ namespace SolteRia.PythonScriptingLib
         public void Quit()
         {
             fQuitProgram = true;
+            throw new IronPython.Runtime.Exceptions.SystemExitException();  // ends the script here, as sys.exit() does
         }
 
 
