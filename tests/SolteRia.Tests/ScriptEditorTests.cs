@@ -57,6 +57,30 @@ namespace SolteRia.Tests
         }
 
         [Fact]
+        public void CaptureAndReadExampleOpensFromTheNewMenuAndRuns()
+        {
+            frmMain main = h.StartMain();
+            try
+            {
+                h.Connect(main);
+                frmScriptEditor editor = h.OpenEditor(main);
+                h.Ui(() => Assert.Equal(new[] { "example.fcs", "example_capture_and_read.fcs" },
+                    Harness.Field<ToolStripMenuItem>(editor, "btnMenu_Help_Examples_Altelix").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text)));
+
+                h.Ui(() => Harness.Call(editor, "btnMenu_New_FCS_C_Click", null, EventArgs.Empty));
+                Assert.Contains("RUN \"GETXYALL\"", h.Ui(() => Editor(editor, 0).Text));
+
+                // An example opens as a new document: running it saves it first
+                h.Post(() => Harness.Call(editor, "btnMenu_Run_Click", null, EventArgs.Empty));
+                Assert.Contains("must be saved", h.AnswerMessageBox(DialogResult.Yes));
+                h.AnswerFileDialog(Harness.TempFile("capture.fcs"));
+                Harness.Poll(() => h.Log(main).Contains("GETRGBIALL" + Environment.NewLine + "255 0 0 1000") && h.Log(main).Contains("GETXYALL" + Environment.NewLine + "0.6401 0.3300"));
+                h.Ui(() => editor.Close());
+            }
+            finally { h.Close(main); }
+        }
+
+        [Fact]
         public void EncryptedScriptWithPasswordRunsFromTheMainWindow()
         {
             frmMain main = h.StartMain();
