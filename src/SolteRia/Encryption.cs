@@ -18,8 +18,7 @@ namespace SolteRia
 
         public bool DecryptFile(ref string FileContent, string SourcePath, int DataLength = 0)
         {
-            StringBuilder Buffer = new StringBuilder();
-            byte[] RawFileContent;
+            byte[] RawFileContent, Buffer;
 
             try
             {
@@ -27,6 +26,7 @@ namespace SolteRia
 
                 if (DataLength > 0)
                     Array.Resize(ref RawFileContent, DataLength);
+                Buffer = new byte[RawFileContent.Length / 2];
 
                 byte BoxValueLSB, BoxValueMSB, CorrectValue, Random;
                 uint counter = 0;
@@ -48,10 +48,18 @@ namespace SolteRia
                     //Convert to original
                     CorrectValue = (byte)((((TempValue & 0x1F) << 4) + ((BoxValueMSB >> 4) & 0x0F) - Random));
 
-                    Buffer.Append((char)CorrectValue);
+                    Buffer[counter / 2 - 1] = CorrectValue;
                 }
 
-                FileContent = Buffer.ToString();
+                //Content is UTF-8; files saved before held one Latin-1 character per value
+                try
+                {
+                    FileContent = new UTF8Encoding(false, true).GetString(Buffer);
+                }
+                catch (DecoderFallbackException)
+                {
+                    FileContent = Encoding.GetEncoding(28591).GetString(Buffer);
+                }
 
                 return true;
             }
@@ -66,17 +74,18 @@ namespace SolteRia
         {
             int counter;
             byte Random_A, Random_B;
-            byte[] RawFileContent = new byte[FileContent.Length * 2];
+            byte[] Content = Encoding.UTF8.GetBytes(FileContent);
+            byte[] RawFileContent = new byte[Content.Length * 2];
             uint BoxValue, OutCounter;
             Random rnd = new Random();
 
             OutCounter = 0;
-            for (counter = 0; counter < FileContent.Length; counter++)
+            for (counter = 0; counter < Content.Length; counter++)
             {
                 Random_A = (byte)rnd.Next(1, 3);
                 Random_B = (byte)rnd.Next(1, 15);
 
-                BoxValue = (((uint)Random_A << 13) & 0xE000) | ((uint)FileContent[counter] + (uint)Random_A << 4) | Random_B;
+                BoxValue = (((uint)Random_A << 13) & 0xE000) | ((uint)Content[counter] + (uint)Random_A << 4) | Random_B;
 
                 //Difuse Bits of Key into next number
                 BoxValue = KeyPass ^ BoxValue;

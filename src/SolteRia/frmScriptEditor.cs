@@ -275,8 +275,8 @@ namespace SolteRia
         private void ShowExecutionTime(TimeSpan ts)
         {
             string Message = "";
-            if (ts.Seconds > 0)
-                Message = Message + ts.Seconds.ToString() + "s";
+            if ((int)ts.TotalSeconds > 0)
+                Message = Message + ((int)ts.TotalSeconds).ToString() + "s";
             if (Message.Length > 0)
                 Message = Message + " ";
             if (ts.Milliseconds > 0)
@@ -538,14 +538,20 @@ namespace SolteRia
             ofd.FilterIndex = LastFilterOpen;
 
             if (ofd.ShowDialog(this) == DialogResult.Cancel)
+            {
+                ofd.Dispose();
                 return;
+            }
 
             for (int i = 0; i < lstEditors.Count; i++)
             {
                 if (lstEditors[i].FilePath == ofd.FileName)
                 {
                     if (MessageBox.Show(this, "The file is already open." + Environment.NewLine + "Would you like to reload it?", "Reload?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
+                    {
+                        ofd.Dispose();
                         return;
+                    }
                     nTabFound = i;
                     fReload = true;
                     break;
@@ -969,6 +975,9 @@ namespace SolteRia
                     }                        
                 }
 
+                //Another language: SyntaxHighlight sets its keywords again
+                if (GetLanguageUsedByFileName(sfd.FileName) != GetLanguageUsedByFileName(tmp.FilePath))
+                    tmp.TextBox.Settings.Keywords.Clear();
                 tmp.FilePath = sfd.FileName;
                 tmp.fSaved = false;
                 lstEditors[CurrentTabIndex] = tmp;
@@ -1162,10 +1171,9 @@ namespace SolteRia
 
         public void UpdateRecentScriptsList()
         {
+            btnMenu_Open.DropDownItems.Clear();
             if (Global.RecentScripts.Count == 0)
                 return;
-
-            btnMenu_Open.DropDownItems.Clear();
             
             for (int i = 0; i < Global.RecentScripts.Count; i++)
             {
@@ -1184,7 +1192,10 @@ namespace SolteRia
             if (!System.IO.File.Exists(Global.RecentScripts[index]))
             {
                 if (System.Windows.Forms.MessageBox.Show(this, "This script is no longer available or cannot be opened." + Environment.NewLine + "Would you like to remove it from the recent list?", "Remove?", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.Yes)
+                {
                     Global.RecentScripts.RemoveAt(index);
+                    UpdateRecentScriptsList();
+                }
                 return;
             }
 

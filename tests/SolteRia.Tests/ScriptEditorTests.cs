@@ -87,7 +87,7 @@ namespace SolteRia.Tests
             try
             {
                 h.Connect(main);
-                string source = Harness.TempFile("secret.fcs", "@ALTELIX SCRIPT\nPRINT \"decrypted\"\nRUN \"GETSERIAL\"\nEND\n");
+                string source = Harness.TempFile("secret.fcs", "@ALTELIX SCRIPT\nPRINT \"decrypted Ελληνικά\"\nRUN \"GETSERIAL\"\nEND\n");   // text beyond Latin-1 too
                 string encrypted = Harness.TempFile("secret.fce");
                 frmScriptEditor editor = h.OpenEditor(main, source);
 
@@ -101,7 +101,7 @@ namespace SolteRia.Tests
                 int before = Count(h.Log(main), Harness.Serial);
                 h.Post(() => main.RunScript_External(encrypted));
                 h.AnswerInputbox("secret");
-                Harness.Poll(() => h.Log(main).Contains("decrypted") && Count(h.Log(main), Harness.Serial) == before + 1);
+                Harness.Poll(() => h.Log(main).Contains("decrypted Ελληνικά") && Count(h.Log(main), Harness.Serial) == before + 1);
                 h.Ui(() => editor.Close());
             }
             finally { h.Close(main); }
