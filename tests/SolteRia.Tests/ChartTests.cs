@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using CIE1976chartLib;
 using CIEchartLib;
@@ -99,6 +100,28 @@ namespace SolteRia.Tests
         }
 
         [Fact]
+        public void ZoomRectangleDrawnEitherWayZoomsToTheSameRange()
+        {
+            var uv = Show(new CIE1976chartCtl());
+            var xy = Show(new CIEchartCtrl());
+            h.Ui(() =>
+            {
+                void SameRange(Func<RectangleF, bool> zoom, object chart, RectangleF drawn, params string[] names)
+                {
+                    Assert.True(zoom(new RectangleF(drawn.Right, drawn.Bottom, -drawn.Width, -drawn.Height)));
+                    float[] range = names.Select(n => F(chart, n)).ToArray();
+                    Assert.True(zoom(drawn));
+                    for (int i = 0; i < names.Length; i++)
+                        Assert.Equal(F(chart, names[i]), range[i], 4);
+                }
+                SameRange(uv.SetZoom, uv, new RectangleF(0.1f, 0.4f, 0.1f, 0.1f), "GraphData_Upini", "GraphData_Upend", "GraphData_Vpini", "GraphData_Vpend");
+                SameRange(xy.SetZoom, xy, new RectangleF(0.2f, 0.3f, 0.1f, 0.1f), "GraphData_Xini", "GraphData_Xend", "GraphData_Yini", "GraphData_Yend");
+                uv.FindForm().Close();
+                xy.FindForm().Close();
+            });
+        }
+
+        [Fact]
         public void Cie1976WavelengthOfLocusPoints()
         {
             var chart = Show(new CIE1976chartCtl());
@@ -134,6 +157,21 @@ namespace SolteRia.Tests
                 xy.AddMarker(0.30f, 0.40f, "a", true); xy.AddMarker(0.31f, 0.41f, "b", true); xy.AddMarker(0.32f, 0.42f, "c", true);
                 xy.AddMarker(0.33f, 0.43f, "new", true, 1);
                 Assert.Equal(new[] { "a", "new", "b", "c" }, new[] { xy.GetMarker(0).Name, xy.GetMarker(1).Name, xy.GetMarker(2).Name, xy.GetMarker(3).Name });
+
+                // After a delete, each label stays its marker's own: hovering shows its coordinates, deleting removes it
+                void AddAfterDelete(Control chart, Action<int> delete, Action add)
+                {
+                    delete(0);
+                    add();
+                    var labels = (Label[])Harness.Get(chart, "Markers");
+                    Harness.Call(chart, "Marker_MouseEnter", labels[0], EventArgs.Empty);
+                    Assert.Contains("[new]", ((Label)Harness.Get(chart, "lblCoords")).Text);
+                    delete(3);
+                    Assert.Contains(labels[0], chart.Controls.Cast<Control>());
+                    Assert.DoesNotContain(labels[3], chart.Controls.Cast<Control>());
+                }
+                AddAfterDelete(uv, uv.DeleteMarker, () => uv.AddMarker(0.25f, 0.45f, "last", true));
+                AddAfterDelete(xy, xy.DeleteMarker, () => xy.AddMarker(0.35f, 0.45f, "last", true));
                 uv.FindForm().Close();
                 xy.FindForm().Close();
             });

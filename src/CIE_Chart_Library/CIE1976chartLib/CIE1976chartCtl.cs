@@ -537,6 +537,8 @@ namespace CIE1976chartLib
             //-----------------------------------------
             if (flagRedrawbmpDiagram)
             {
+                if (bmpBaseDiagram != null)
+                    bmpBaseDiagram.Dispose();
                 bmpBaseDiagram = new Bitmap(this.ClientRectangle.Width, this.ClientRectangle.Height);
 
                 Graphics gb = Graphics.FromImage(bmpBaseDiagram);
@@ -544,7 +546,10 @@ namespace CIE1976chartLib
                 gb.Clear(vBackColor);
 
                 if (this.Visible == false)
+                {
+                    gb.Dispose();
                     return;
+                }
 
                 //--------------------------------------------------------------
                 //  Variables
@@ -630,6 +635,7 @@ namespace CIE1976chartLib
                     tcalc[i].Join();
                 }
                 pBitmap.UnlockBits();
+                gb.Dispose();
                 flagRedrawbmpDiagram = false;
 
             }//.End generate diagram
@@ -639,6 +645,7 @@ namespace CIE1976chartLib
             //  Draw extra components
             //--------------------------------------------------------------
             
+            Bitmap OldDiagram = bmpDiagram;
             bmpDiagram = new Bitmap(this.ClientRectangle.Width, this.ClientRectangle.Height);
             Graphics g = Graphics.FromImage(bmpDiagram);
 
@@ -674,6 +681,8 @@ namespace CIE1976chartLib
             RepositionMarkers();
 
             this.BackgroundImage = bmpDiagram;
+            if (OldDiagram != null)
+                OldDiagram.Dispose();
 
             g.Dispose();
             if (ReferenceLines_Enabled)
@@ -685,7 +694,8 @@ namespace CIE1976chartLib
 
         private void RepositionCoordinatesBox(Graphics gb=null)
         {
-            if (gb == null) { gb = Graphics.FromImage(bmpBaseDiagram); }
+            Graphics OwnGraphics = null;
+            if (gb == null) { gb = OwnGraphics = Graphics.FromImage(bmpBaseDiagram); }
             SizeF txtSize = gb.MeasureString("u': 0.1234 ",lblCoords.Font);
             lblCoords.Size = new Size((int)(txtSize.Width * 1.1), (int)(txtSize.Height * 3.1)+2);
 
@@ -697,6 +707,7 @@ namespace CIE1976chartLib
             {
                 lblCoords.Location = new Point((int)(Graph_Xpos + 5), (int)(Graph_Ypos + 5));
             }
+            if (OwnGraphics != null) { OwnGraphics.Dispose(); }
         }
 
         private void CalculateDiagram(float yStart,float yEnd,float xEnd,float sstepY,float sstepX,ref clsLockBitmap pBitmap)
@@ -1019,6 +1030,7 @@ namespace CIE1976chartLib
             Pen pencil = new Pen(Color.Black, 1);
             pencil.DashPattern = new float[] { 3, 3 };
             g.DrawRectangle(pencil, rect);
+            pencil.Dispose();
         }
         #endregion
 
@@ -1029,6 +1041,8 @@ namespace CIE1976chartLib
             Point p2 = Measure_P2;
 
             Pen pencil = new Pen(Color.Black, 1);
+            Pen locusPencil = new Pen(vPlanckianLocusColor);
+            Brush locusBrush = new SolidBrush(vPlanckianLocusColor);
             g.DrawLine(pencil, p1, p2);
 
             string txt = Measure_GetDistanceInfo();
@@ -1036,17 +1050,20 @@ namespace CIE1976chartLib
             if (p2.X > p1.X)
             {
                 PointF txtP = new PointF(p2.X + 7, p2.Y - txtSize.Height - 5);
-                g.DrawLine(new Pen(vPlanckianLocusColor), p2, new Point(p2.X + 5, p2.Y - 5));
-                g.DrawLine(new Pen(vPlanckianLocusColor), new Point(p2.X + 5, p2.Y - (int)txtSize.Height - 5), new Point(p2.X + 5, p2.Y - 5));
-                g.DrawString(txt, this.Font, new SolidBrush(vPlanckianLocusColor), txtP);
+                g.DrawLine(locusPencil, p2, new Point(p2.X + 5, p2.Y - 5));
+                g.DrawLine(locusPencil, new Point(p2.X + 5, p2.Y - (int)txtSize.Height - 5), new Point(p2.X + 5, p2.Y - 5));
+                g.DrawString(txt, this.Font, locusBrush, txtP);
             }
             else
             {
                 PointF txtP = new PointF(p2.X - txtSize.Width - 7, p2.Y - txtSize.Height - 5);
-                g.DrawLine(new Pen(vPlanckianLocusColor), p2, new Point(p2.X - 5, p2.Y - 5));
-                g.DrawLine(new Pen(vPlanckianLocusColor), new Point(p2.X - 5, p2.Y - (int)txtSize.Height - 5), new Point(p2.X - 5, p2.Y - 5));
-                g.DrawString(txt, this.Font, new SolidBrush(vPlanckianLocusColor), txtP);
+                g.DrawLine(locusPencil, p2, new Point(p2.X - 5, p2.Y - 5));
+                g.DrawLine(locusPencil, new Point(p2.X - 5, p2.Y - (int)txtSize.Height - 5), new Point(p2.X - 5, p2.Y - 5));
+                g.DrawString(txt, this.Font, locusBrush, txtP);
             }
+            pencil.Dispose();
+            locusPencil.Dispose();
+            locusBrush.Dispose();
         }
 
         #endregion
@@ -1375,6 +1392,8 @@ namespace CIE1976chartLib
             g.SmoothingMode = SmoothingMode.Default;
 
             pencil.Dispose();
+            brush.Dispose();
+            f.Dispose();
         }
 
         private void DrawClearDiagramOutbounds(ref Graphics g)
@@ -1501,6 +1520,7 @@ namespace CIE1976chartLib
             }
             pencil.Dispose();
             brush.Dispose();
+            f.Dispose();
         }
 
         private void Plot_MarkerShadows(ref Graphics g)
@@ -1528,6 +1548,7 @@ namespace CIE1976chartLib
                     }
                 }
             }
+            pencil.Dispose();
         }
         #endregion
 
@@ -1613,7 +1634,7 @@ namespace CIE1976chartLib
             }
 
             //Different implementation when inserting before existing markers
-            if (Index < Markers_Count - 1)
+            if (Index < Markers_Count)
             {
                 //Force appending a new marker
                 AddNewMarker(up, vp, Name, Enabled, MarkerColor);
@@ -1628,6 +1649,10 @@ namespace CIE1976chartLib
                 }
                 Markers[Index] = NewMarker;
                 Markers_Pos[Index] = NewMarker_Pos;
+
+                //Label names follow the indices
+                for (int i = 0; i < Markers_Count; i++)
+                    Markers[i].Name = "Marker" + i.ToString();
             }
             else //Append as last marker
             {
@@ -1672,7 +1697,7 @@ namespace CIE1976chartLib
             ShowCoordinatesBox(ref l);
             if (Measure_Running)
             {
-                Measure_P2 = new Point(l.Left + l.Width / 2, l.Top - l.Height / 2);
+                Measure_P2 = new Point(l.Left + l.Width / 2, l.Top + l.Height / 2);
                 this.Invalidate();
             }
         }
@@ -1821,6 +1846,10 @@ namespace CIE1976chartLib
                     Array.Resize(ref Markers, Markers_Count - 1);
                     Array.Resize(ref Markers_Pos, Markers_Count - 1);
                     Markers_Count -= 1;
+
+                    //Label names follow the indices
+                    for (int x = 0; x < Markers_Count; x++)
+                        Markers[x].Name = "Marker" + x.ToString();
 
                     if (Redraw) { this.Invalidate(); }
                     RepositionMarkers();
@@ -2543,7 +2572,7 @@ namespace CIE1976chartLib
             }
             else
             {
-                GraphX1 = ZoomRectangle.X - ZoomRectangle.Width;
+                GraphX1 = ZoomRectangle.X + ZoomRectangle.Width;
                 GraphX2 = ZoomRectangle.X;
             }
             #endregion
@@ -2555,7 +2584,7 @@ namespace CIE1976chartLib
             }
             else
             {
-                GraphY1 = ZoomRectangle.Y - ZoomRectangle.Height;
+                GraphY1 = ZoomRectangle.Y + ZoomRectangle.Height;
                 GraphY2 = ZoomRectangle.Y;
             }
             #endregion

@@ -396,12 +396,15 @@ namespace CIEchartLib
             // Bitmaps
             if (flagRedrawbmpDiagram)
             {
+                if (bmpBaseDiagram != null)
+                    bmpBaseDiagram.Dispose();
                 bmpBaseDiagram = new Bitmap(ClientRectangle.Width, ClientRectangle.Height);
                 Graphics gb = Graphics.FromImage(bmpBaseDiagram);
                 gb.Clear(vBackColor);
 
                 if (!Visible)
                 {
+                    gb.Dispose();
                     return;
                 }
 
@@ -502,9 +505,11 @@ namespace CIEchartLib
                     Plot_Grid(ref gb);
                 }
 
+                gb.Dispose();
                 flagRedrawbmpDiagram = false;
             }
 
+            Bitmap OldDiagram = bmpDiagram;
             bmpDiagram = new Bitmap(ClientRectangle.Width, ClientRectangle.Height);
             Graphics g = Graphics.FromImage(bmpDiagram);
             g.Clear(BackColor);
@@ -555,6 +560,8 @@ namespace CIEchartLib
             RepositionMarkers();
 
             BackgroundImage = bmpDiagram;
+            if (OldDiagram != null)
+                OldDiagram.Dispose();
 
             g.Dispose();
 
@@ -571,7 +578,8 @@ namespace CIEchartLib
         /// </summary>
         private void RepositionCoordinatesBox(Graphics gb = null)
         {
-            if (gb == null) gb = Graphics.FromImage(bmpBaseDiagram);
+            Graphics OwnGraphics = null;
+            if (gb == null) gb = OwnGraphics = Graphics.FromImage(bmpBaseDiagram);
 
             SizeF DrawPoint = gb.MeasureString("x: 0.1234 ", lblCoords.Font);
             lblCoords.Size = new Size((int)(DrawPoint.Width * 1.1), (int)(DrawPoint.Height * 3.1) + 2);
@@ -584,6 +592,9 @@ namespace CIEchartLib
             {
                 lblCoords.Location = new Point((int)(Graph_Xpos + 5), (int)(Graph_Ypos + 5));
             }
+
+            if (OwnGraphics != null)
+                OwnGraphics.Dispose();
         }
 
         /// <summary>
@@ -1003,6 +1014,7 @@ namespace CIEchartLib
             MyPen.DashPattern = new float[] { 3.0f, 3.0f };
 
             g.DrawRectangle(MyPen, MyReversibleRectangle);
+            MyPen.Dispose();
         }
 
         /// <summary>
@@ -1014,6 +1026,8 @@ namespace CIEchartLib
             Point pDR = Measure_P2;
 
             Pen MyBlackPen = new Pen(Brushes.Black, 1.0f);
+            Pen LocusPen = new Pen(vPlanckianLocusColor);
+            Brush LocusBrush = new SolidBrush(vPlanckianLocusColor);
 
             // Line
             g.DrawLine(MyBlackPen, pUL, pDR);
@@ -1025,17 +1039,21 @@ namespace CIEchartLib
             if (pDR.X > pUL.X)
             {
                 PointF strSt = new PointF(pDR.X + 7, pDR.Y - strSize.Height - 5);
-                g.DrawLine(new Pen(vPlanckianLocusColor), pDR, new Point(pDR.X + 5, pDR.Y - 5));
-                g.DrawLine(new Pen(vPlanckianLocusColor), new Point(pDR.X + 5, pDR.Y - (int)strSize.Height - 5), new Point(pDR.X + 5, pDR.Y - 5));
-                g.DrawString(distInfo, Font, new SolidBrush(vPlanckianLocusColor), strSt);
+                g.DrawLine(LocusPen, pDR, new Point(pDR.X + 5, pDR.Y - 5));
+                g.DrawLine(LocusPen, new Point(pDR.X + 5, pDR.Y - (int)strSize.Height - 5), new Point(pDR.X + 5, pDR.Y - 5));
+                g.DrawString(distInfo, Font, LocusBrush, strSt);
             }
             else
             {
                 PointF strSt = new PointF(pDR.X - strSize.Width - 7, pDR.Y - strSize.Height - 5);
-                g.DrawLine(new Pen(vPlanckianLocusColor), pDR, new Point(pDR.X - 5, pDR.Y - 5));
-                g.DrawLine(new Pen(vPlanckianLocusColor), new Point(pDR.X - 5, pDR.Y - (int)strSize.Height - 5), new Point(pDR.X - 5, pDR.Y - 5));
-                g.DrawString(distInfo, Font, new SolidBrush(vPlanckianLocusColor), strSt);
+                g.DrawLine(LocusPen, pDR, new Point(pDR.X - 5, pDR.Y - 5));
+                g.DrawLine(LocusPen, new Point(pDR.X - 5, pDR.Y - (int)strSize.Height - 5), new Point(pDR.X - 5, pDR.Y - 5));
+                g.DrawString(distInfo, Font, LocusBrush, strSt);
             }
+
+            MyBlackPen.Dispose();
+            LocusPen.Dispose();
+            LocusBrush.Dispose();
         }
 
         /// <summary>
@@ -1417,6 +1435,8 @@ namespace CIEchartLib
 
             g.SmoothingMode = SmoothingMode.Default;
             MyBlackPen.Dispose();
+            BlackTxt.Dispose();
+            PlckFont.Dispose();
         }
 
         /// <summary>
@@ -1430,6 +1450,7 @@ namespace CIEchartLib
             g.FillRectangle(BrushBack, 0, 0, Graph_Xpos, ClientRectangle.Height);
             g.FillRectangle(BrushBack, Graph_Xpos + Graph_Width + 1, Graph_Ypos, ClientRectangle.Width - Graph_Width - Graph_Xpos, ClientRectangle.Height);
             g.FillRectangle(BrushBack, 0, Graph_Ypos + Graph_Height + 1, ClientRectangle.Width, ClientRectangle.Height - Graph_Ypos - Graph_Height);
+            BrushBack.Dispose();
         }
 
         /// <summary>
@@ -1592,6 +1613,7 @@ namespace CIEchartLib
                     }
                 }
             }
+            ShadPen.Dispose();
         }
 
         /// <summary>
@@ -1695,7 +1717,7 @@ namespace CIEchartLib
                 }
             }
 
-            if (Index < (Markers_Count - 1))
+            if (Index < Markers_Count)
             {
                 AddNewMarker(x, y, Enabled, Name, MarkerColor);
                 Label NewMarker = Markers[Markers_Count - 1];
@@ -1708,6 +1730,10 @@ namespace CIEchartLib
                 }
                 Markers[Index] = NewMarker;
                 Markers_Pos[Index] = NewMarker_Pos;
+
+                // Label names follow the indices
+                for (int k = 0; k < Markers_Count; k++)
+                    Markers[k].Name = "Marker" + k.ToString();
             }
             else
             {
@@ -1764,7 +1790,7 @@ namespace CIEchartLib
 
             if (Measure_Running)
             {
-                Measure_P2 = new Point(l.Left + l.Width / 2, l.Top - l.Height / 2);
+                Measure_P2 = new Point(l.Left + l.Width / 2, l.Top + l.Height / 2);
                 Invalidate();
             }
         }
@@ -1968,6 +1994,10 @@ namespace CIEchartLib
                     Array.Resize(ref Markers, Markers_Count - 1);
                     Array.Resize(ref Markers_Pos, Markers_Count - 1);
                     Markers_Count--;
+
+                    // Label names follow the indices
+                    for (int i = 0; i < Markers_Count; i++)
+                        Markers[i].Name = "Marker" + i.ToString();
 
                     if (Redraw)
                     {
@@ -2596,6 +2626,7 @@ namespace CIEchartLib
 
             MyVector.Enabled = Enabled;
             Vectors[Index] = MyVector;
+            RepaintGraph();
         }
 
         /// <summary>
@@ -2826,7 +2857,7 @@ namespace CIEchartLib
             }
             else
             {
-                x1 = ZoomRectangle.X - ZoomRectangle.Width;
+                x1 = ZoomRectangle.X + ZoomRectangle.Width;
                 x2 = ZoomRectangle.X;
             }
 
@@ -2837,7 +2868,7 @@ namespace CIEchartLib
             }
             else
             {
-                y1 = ZoomRectangle.Y - ZoomRectangle.Height;
+                y1 = ZoomRectangle.Y + ZoomRectangle.Height;
                 y2 = ZoomRectangle.Y;
             }
 
