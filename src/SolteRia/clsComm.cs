@@ -330,10 +330,10 @@ namespace SolteRia
                         {
                             SendCommand("\r\n", true);
 
-                            float TheoricalTimePerByte = 10000.0F / Convert.ToSingle(Baudrates[i]);
+                            float TheoricalTimePerByte = 10000.0F / Convert.ToSingle(ComPort.BaudRate);
 
                             //Determine the minimum number of bytes to wait for based on the Baudrate
-                            int MinimumBytesToWait = Math.Max(16, BytesPerBaudrateToTimeout.ContainsKey(Baudrates[i]) ? BytesPerBaudrateToTimeout[Baudrates[i]] : 25);
+                            int MinimumBytesToWait = Math.Max(16, BytesPerBaudrateToTimeout.ContainsKey(ComPort.BaudRate) ? BytesPerBaudrateToTimeout[ComPort.BaudRate] : 25);
 
                             sCommResponse ReceivedData;
                             int Timeout = Math.Max(16, Convert.ToInt32(Math.Ceiling(MinimumBytesToWait * (double)TheoricalTimePerByte)));
@@ -520,7 +520,7 @@ namespace SolteRia
                         //Wait until response
                         if (ComPort.BytesToRead > 0)
                         {
-                            IndividualReceivedData = ComPort.Read(ComRespBuf, RxCnt, ComPort.BytesToRead);
+                            IndividualReceivedData = ComPort.Read(ComRespBuf, RxCnt, Math.Min(ComPort.BytesToRead, ComRespBuf.Length - RxCnt));
 
                             if (IndividualReceivedData > 0)
                             {

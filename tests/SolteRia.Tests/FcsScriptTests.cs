@@ -83,6 +83,17 @@ namespace SolteRia.Tests
                 h.PollUi(() => main.Enabled && Harness.Field<TextBox>(main, "txtCommand").Enabled);
                 Assert.DoesNotContain("never", h.Log(main));
 
+                // A LOGON that fails puts the logging settings back, as every other error does
+                Global.Logging_Tx = false;
+                h.Post(() => main.RunScript_External(Harness.TempFile("badlog.fcs", "@ALTELIX SCRIPT\nLOGON \"/no/such/folder/x.log\", \"TX\"\n")));
+                Assert.Contains("Bad file path", h.AnswerMessageBox(DialogResult.OK));
+                h.PollUi(() => main.Enabled && Harness.Field<TextBox>(main, "txtCommand").Enabled);
+                Assert.False(Global.Logging_Tx);
+
+                // A reply shorter than its end of line (none within the time allowed) does not stop the script
+                h.Post(() => main.RunScript_External(Harness.TempFile("noreply.fcs", "@ALTELIX SCRIPT\nRESPONSETIMEOUT 0\nRUN \"GETSERIAL\"\nRESPONSETIMEOUT 3000\nPRINT \"went on\"\n")));
+                h.PollUi(() => main.Enabled && h.Log(main).Contains("went on"));
+
                 h.Post(() => main.RunScript_External(Harness.TempFile("long.fcs", "@ALTELIX SCRIPT\nRESPONSETIMEOUT 20000\nSTRINGTOWAIT \"never sent\"\nPRINT \"waiting\"\nRUN \"GETSERIAL\"\nPRINT \"not stopped\"\n")));
                 h.PollUi(() => h.Log(main).Contains("waiting"));
                 h.Ui(() => Harness.Call(main, "btnStopScript_Click", null, EventArgs.Empty));

@@ -53,6 +53,7 @@ namespace SolteRia.Tests
                 Assert.Contains("Unable to identify a valid Altelix device connected to " + Harness.OtherPort, h.AnswerMessageBox(DialogResult.OK));
                 h.PollUi(() => main.Enabled);
                 Assert.False(h.Ui(() => Harness.Field<ToolStripButton>(main, "btnDisconnect").Visible));
+                Assert.Equal(Global.eDeviceStatus.NOT_DETECTED, Global.AvailableDevices.First(d => d.PortName == Harness.OtherPort).Status);
             }
             finally { Global.DeviceDetection = true; h.Close(main); }
         }

@@ -117,6 +117,7 @@ namespace SolteRia.Tests
                     "SERIALSEND \"" + Harness.OtherPort + "\", \"GETSERIAL\"\n" +
                     "SERIALWAITFORRESPONSE \"" + Harness.OtherPort + "\", \"*" + Harness.OtherSerial + "\", 2000, \"PRINT\", \"PRINT\"\n" +
                     "SERIALCLOSE \"" + Harness.OtherPort + "\"\n" +
+                    "SERIALCLOSE 3\n" +   // a port given by its number
                     "RUN \"BUSGET" + Harness.Serial + "\"\n");
                 string converted = Harness.TempFile("convert.py");
 

@@ -155,6 +155,7 @@ namespace SolteRia
                                 tmpComm.ClosePort();
                                 tmpDevice.HwDescriptor = "";
                                 tmpDevice.Status = Global.eDeviceStatus.NOT_DETECTED;
+                                AvailableDevices[id] = tmpDevice;
                                 tmpComm.Dispose();
                                 return;
                             }
@@ -221,7 +222,7 @@ namespace SolteRia
                 {
                     for (i = 0; i < ListPortNames.Length; i++)
                     {
-                        if (_DeviceName.Contains(ListPortNames[i]) == true)
+                        if (_DeviceName.Contains("(" + ListPortNames[i] + ")") == true)
                         {
                             found = true;
                             break;
@@ -658,7 +659,7 @@ namespace SolteRia
                                 NewExpected = NewExpected.Replace("[CR]", "\r");
                                 NewExpected = NewExpected.Replace("[LF]", "\n");
                                 NewExpected = NewExpected.Replace("[EOT]", "\u0004");
-                                NewExpected = NewExpected.Replace("[CRLFEOT]", "\u0004");
+                                NewExpected = NewExpected.Replace("[CRLFEOT]", "\r\n\u0004");
 
                                 ExpectedResponse = NewExpected;
 
@@ -739,7 +740,8 @@ namespace SolteRia
                                         MessageBox.Show(Owner, "Unable to start Logging." + Environment.NewLine + "Bad file path '" + txtPath + "' on line " + ScriptLine, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                     else
                                         Console.WriteLine("ERROR: Unable to start Logging." + Environment.NewLine + "Bad file path '" + txtPath + "' on line " + ScriptLine);
-                                    return -1;
+                                    Exit_with_Errors = true;
+                                    break;
                                 }
 
                                 string txtFileName = Path.GetFileName(txtFile);
@@ -751,7 +753,8 @@ namespace SolteRia
                                         MessageBox.Show(Owner, "Unable to start Logging." + Environment.NewLine + "Bad file name '" + txtFileName + "' on line " + ScriptLine, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                     else
                                         Console.WriteLine("ERROR: Unable to start Logging." + Environment.NewLine + "Bad file name '" + txtFileName + "' on line " + ScriptLine);
-                                    return -1;
+                                    Exit_with_Errors = true;
+                                    break;
                                 }
 
                                 Logging_File = Path.Combine(txtPath, txtFileName);
@@ -1195,13 +1198,13 @@ namespace SolteRia
                                 {
                                     string txtToSend = (string)Parameters[1];
 
-                                    txtToSend = txtToSend.Replace("[CRLF]", "\r\n");
+                                    txtToSend = txtToSend.Trim().Replace("[CRLF]", "\r\n");
                                     txtToSend = txtToSend.Replace("[CR]", "\r");
                                     txtToSend = txtToSend.Replace("[LF]", "\n");
                                     txtToSend = txtToSend.Replace("[EOT]", "\u0004");
-                                    txtToSend = txtToSend.Replace("[CRLFEOT]", "\u0004");
+                                    txtToSend = txtToSend.Replace("[CRLFEOT]", "\r\n\u0004");
 
-                                    Ports[tmpInt].Comm.SendCommand(txtToSend.Trim(), false);
+                                    Ports[tmpInt].Comm.SendCommand(txtToSend, false);
                                 }
                             }
 
@@ -1268,7 +1271,7 @@ namespace SolteRia
                                 UserExpectedResponse = UserExpectedResponse.Replace("[CR]", "\r");
                                 UserExpectedResponse = UserExpectedResponse.Replace("[LF]", "\n");
                                 UserExpectedResponse = UserExpectedResponse.Replace("[EOT]", "\u0004");
-                                UserExpectedResponse = UserExpectedResponse.Replace("[CRLFEOT]", "\u0004");
+                                UserExpectedResponse = UserExpectedResponse.Replace("[CRLFEOT]", "\r\n\u0004");
 
                                 bool SampleMode = true;
                                 if (UserExpectedResponse[0] == '*')
@@ -1445,7 +1448,8 @@ namespace SolteRia
                                         MessageBox.Show(Owner, "Unable to execute external program." + Environment.NewLine + "Bad file path '" + txtPath + "' on line " + ScriptLine, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                     else
                                         Console.WriteLine("ERROR: Unable to execute external program." + Environment.NewLine + "Bad file path '" + txtPath + "' on line " + ScriptLine);
-                                    return -1;
+                                    Exit_with_Errors = true;
+                                    break;
                                 }
 
                                 if (!File.Exists(txtCommand))
@@ -1457,7 +1461,8 @@ namespace SolteRia
                                     else
                                         Console.WriteLine("ERROR: Unable to execute external program." + Environment.NewLine + "Wrong file name '" + txtCommand + "' on line " + ScriptLine);
 
-                                    return -1;
+                                    Exit_with_Errors = true;
+                                    break;
                                 }
 
                                 try
@@ -1475,7 +1480,8 @@ namespace SolteRia
                                         MessageBox.Show(Owner, "Error detected while running file '" + txtCommand + "' on line " + ScriptLine, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                     else
                                         Console.WriteLine("ERROR: Error detected while running file '" + txtCommand + "' on line " + ScriptLine);
-                                    return -1;
+                                    Exit_with_Errors = true;
+                                    break;
                                 }
 
                             }
@@ -1524,7 +1530,7 @@ namespace SolteRia
                                     {
                                         LogBox.SelectionColor = Color.Blue;
                                         LogBox.SelectionStart = LogBox.Text.Length;
-                                        if (!Response.Response.Substring(Response.Response.Length - 3).Contains("\r\n"))
+                                        if (!Response.Response.Substring(Math.Max(0, Response.Response.Length - 3)).Contains("\r\n"))
                                             LogBox.SelectedText = Response.Response + "\r\n";
                                         else
                                             LogBox.SelectedText = Response.Response;
@@ -1729,7 +1735,7 @@ namespace SolteRia
                                     {
                                         LogBox.SelectionColor = Color.Blue;
                                         LogBox.SelectionStart = LogBox.Text.Length;
-                                        if (!Response.Response.Substring(Response.Response.Length - 3).Contains("\r\n"))
+                                        if (!Response.Response.Substring(Math.Max(0, Response.Response.Length - 3)).Contains("\r\n"))
                                             LogBox.SelectedText = Response.Response + "\r\n";
                                         else
                                             LogBox.SelectedText = Response.Response;
@@ -1872,9 +1878,9 @@ namespace SolteRia
                             TimeSpan ExTime = ScriptExTime_End - ScriptExTime_Ini;
                             string txt = "";
                             
-                            if (ExTime.Seconds > 0)
+                            if ((int)ExTime.TotalSeconds > 0)
                             {
-                                txt = txt + ExTime.Seconds.ToString() + "s";
+                                txt = txt + ((int)ExTime.TotalSeconds).ToString() + "s";
                             }
                             if (txt.Length > 0)
                                 txt = txt + " ";
@@ -2167,7 +2173,7 @@ namespace SolteRia
                         //It is a comment
                         else if (Function[0] == '#')
                         {
-                            PythonOutputText += Function + Environment.NewLine;
+                            PythonOutputText += ScriptSource + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "QUIT")
@@ -2403,7 +2409,7 @@ namespace SolteRia
                                 System.Windows.Forms.MessageBox.Show(String.Format((String)Parameters[Parameters.Count - 2], ScriptSource, ScriptLine), "Syntax error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 return false;
                             }
-                            PythonOutputText += "Altelix.SerialOpen('" + (string)Parameters[0] + "', " + (int)Parameters[1] + ", " + (int)Parameters[2] + ", " + (int)Parameters[3] + ", " + (int)Parameters[4] + ", " + (int)Parameters[5] + ")" + Environment.NewLine;
+                            PythonOutputText += "Altelix.SerialOpen('" + Parameters[0].ToString() + "', " + (int)Parameters[1] + ", " + (int)Parameters[2] + ", " + (int)Parameters[3] + ", " + (int)Parameters[4] + ", " + (int)Parameters[5] + ")" + Environment.NewLine;
                             continue;
 
                         }
@@ -2415,7 +2421,7 @@ namespace SolteRia
                                 System.Windows.Forms.MessageBox.Show(String.Format((String)Parameters[Parameters.Count - 2], ScriptSource, ScriptLine), "Syntax error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 return false;
                             }
-                            PythonOutputText += "Altelix.SerialSend('" + (string)Parameters[0] + "', '" + (string)Parameters[1] + "')" + Environment.NewLine;
+                            PythonOutputText += "Altelix.SerialSend('" + Parameters[0].ToString() + "', '" + (string)Parameters[1] + "')" + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "SERIALWAITFORRESPONSE")
@@ -2428,16 +2434,16 @@ namespace SolteRia
                             }
 
                             if(Print_Echo == true)
-                                PythonOutputText += "Altelix.Print('" + (string)Parameters[0] + "')" + Environment.NewLine;
+                                PythonOutputText += "Altelix.Print('" + Parameters[0].ToString() + "')" + Environment.NewLine;
 
                             if (Print_Responses == true)
                             {
-                                PythonOutputText += "resp = Altelix.SerialWaitForResponse('" + (string)Parameters[0] + "', '" + (string)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
+                                PythonOutputText += "resp = Altelix.SerialWaitForResponse('" + Parameters[0].ToString() + "', '" + (string)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
                                 PythonOutputText += "Altelix.Print(resp)" + Environment.NewLine;
                             }
                             else
                             {
-                                PythonOutputText += "Altelix.SerialWaitForResponse('" + (string)Parameters[0] + "', '" + (string)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
+                                PythonOutputText += "Altelix.SerialWaitForResponse('" + Parameters[0].ToString() + "', '" + (string)Parameters[1] + "', " + (int)Parameters[2] + ")" + Environment.NewLine;
                             }
                             continue;
 
@@ -2450,7 +2456,7 @@ namespace SolteRia
                                 System.Windows.Forms.MessageBox.Show(String.Format((String)Parameters[Parameters.Count - 2], ScriptSource, ScriptLine), "Syntax error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 return false;
                             }
-                            PythonOutputText += "Altelix.SerialClose('" + (string)Parameters[0] + "')" + Environment.NewLine;
+                            PythonOutputText += "Altelix.SerialClose('" + Parameters[0].ToString() + "')" + Environment.NewLine;
                             continue;
                         }
                         else if (Function == "SHELLEXEC")
@@ -2622,7 +2628,7 @@ namespace SolteRia
 
                 if (ListParameters.Count() == 0)
                 {
-                    ReturnParams.Add("Syntax error in command '%s' on line %d" + Environment.NewLine + "Wrong number of parameters");
+                    ReturnParams.Add("Syntax error in command '{0}' on line {1}" + Environment.NewLine + "Wrong number of parameters");
                     ReturnParams.Add(false);
                     return ReturnParams;
                 }
@@ -2644,7 +2650,7 @@ namespace SolteRia
 
             if(ParametersArray.Length < (ParameterCount-OptionalParams))
             {
-                ReturnParams.Add("Syntax error in command '%s' on line %d" + Environment.NewLine + "Wrong number of parameters");
+                ReturnParams.Add("Syntax error in command '{0}' on line {1}" + Environment.NewLine + "Wrong number of parameters");
                 ReturnParams.Add(false);
                 return ReturnParams;
             }
@@ -2868,9 +2874,10 @@ namespace SolteRia
                     Digits += c.ToString();
             }
 
-            int Value = 0;
-            int.TryParse(Digits, out Value);
-            return Value;
+            //',' groups thousands and '.' marks decimals
+            decimal Value = 0;
+            decimal.TryParse(Digits, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out Value);
+            return (int)Value;
         }
 
         public static string GetNormalizedTime(double tt)
@@ -3113,7 +3120,8 @@ namespace SolteRia
                             System.Windows.Forms.MessageBox.Show(Owner, "Unable to change ownership of file!" + System.Environment.NewLine + "Please, delete the file <" + txtsettings + "> manually and the program will create it again in the next session.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             return false;
                         }
-                        System.Diagnostics.Process.Start("icacls", "\"" + txtsettings + "\" /grant " + Environment.UserName + ":F");
+                        takeOwn.WaitForExit();
+                        System.Diagnostics.Process.Start("icacls", "\"" + txtsettings + "\" /grant " + Environment.UserName + ":F").WaitForExit();
                         return ConfigSave(Owner);
                     }
                     else
