@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
@@ -49,15 +50,24 @@ namespace SolteRia.Tests
                     "Altelix.Cls()\n" +
                     "Altelix.Print('Hello World', 'GREEN')\n" +
                     "Altelix.Print('SN=' + Altelix.Run(\"GETSERIAL\"))\n" +
+                    "Altelix.Print('syntax error=%s' % Altelix.SyntaxError)\n" +
                     "Altelix.CIE1931_Plot(0.3, 0.4)\n" +
                     "chart = Application.OpenForms['frmCIE_Script'].Controls['CIE1931ctrl']\n" +
-                    "Altelix.Print('marker=%.1f,%.1f' % (chart.GetMarker(0).x, chart.GetMarker(0).y))\n");
+                    "Altelix.Print('marker=%.1f,%.1f' % (chart.GetMarker(0).x, chart.GetMarker(0).y))\n" +
+                    // The user closes the chart windows; the script plots on them again
+                    "Altelix.CIE1976_Plot(0.2, 0.45)\n" +
+                    "for window in [f for f in Application.OpenForms if f.Name == 'frmCIE_Script']: window.Close()\n" +
+                    "Altelix.CIE1931_Plot(0.3, 0.4)\n" +
+                    "Altelix.CIE1976_Plot(0.2, 0.45)\n" +
+                    "Altelix.Print('plotted again')\n");
 
                 Assert.Equal(0, Run(main, script));
                 string log = h.Log(main);
                 Assert.Contains("Hello World", log);
                 Assert.Contains("SN=" + Harness.Serial, log);
+                Assert.Contains("syntax error=False", log);
                 Assert.Contains("marker=0.3,0.4", log);
+                Assert.Contains("plotted again", log);
             }
             finally { h.Close(main); }
         }
@@ -140,6 +150,29 @@ namespace SolteRia.Tests
             finally { Global.DaisyChainEnabled = false; Global.DaisyChainSN = ""; h.Close(main); }
         }
 
+        [Fact]
+        public void SerialSendEndsTheDataWithTheLineEndingItNames()
+        {
+            // A serial peer that records the bytes it receives
+            const string link = "/dev/ttyUSB7";
+            string received = Harness.TempFile("received.bin");
+            string recorder = Harness.TempFile("recorder.py",
+                "import os, sys, tty\nm, s = os.openpty()\ntty.setraw(s)\nif os.path.lexists(sys.argv[1]): os.unlink(sys.argv[1])\nos.symlink(os.ttyname(s), sys.argv[1])\n" +
+                "out = open(sys.argv[2], 'wb', 0)\nwhile True:\n    out.write(os.read(m, 4096))\n");
+            var peer = System.Diagnostics.Process.Start("python3", recorder + " " + link + " " + received);
+            frmMain main = h.StartMain();
+            try
+            {
+                Harness.Poll(() => File.Exists(link) && File.Exists(received));
+                h.Connect(main);
+                string script = Harness.TempFile("send.py", "Altelix.SerialOpen('" + link + "', 57600, 0, 8, 0, 1)\n" +
+                    "Altelix.SerialSend('" + link + "', 'PING[LF]')\nAltelix.Delayms(300)\nAltelix.SerialClose('" + link + "')\n");
+                Assert.Equal(0, Run(main, script));
+                Assert.EndsWith("PING\n", File.ReadAllText(received));   // after what detection sent
+            }
+            finally { File.Delete(link); peer.Kill(); h.Close(main); }
+        }
+
         private static byte[] Packet(int type, string text)
         {
             byte[] data = Encoding.ASCII.GetBytes(text);
@@ -180,10 +213,25 @@ namespace SolteRia.Tests
                     byte[] print = Packet((int)cPacketData.ePacketType.PRINT, "RED;from the client");
                     stream.Write(print, 0, print.Length);
                     Harness.Poll(() => { lock (printed) return printed.Contains("Red:from the client"); });
+
+                    // A packet that arrives in two parts, then two packets that arrive together
+                    byte[] parted = Packet((int)cPacketData.ePacketType.PRINT, "BLUE;in two parts");
+                    stream.Write(parted, 0, 6);
+                    System.Threading.Thread.Sleep(300);
+                    stream.Write(parted, 6, parted.Length - 6);
+                    byte[] together = Packet((int)cPacketData.ePacketType.PRINT, "RED;first").Concat(Packet((int)cPacketData.ePacketType.PRINT, "RED;second")).ToArray();
+                    stream.Write(together, 0, together.Length);
+                    Harness.Poll(() => { lock (printed) return printed.Contains("Blue:in two parts") && printed.Contains("Red:first") && printed.Contains("Red:second"); }, 5000);
+
+                    // The client closes the connection: the server stops receiving, it does not spin
+                    client.Close();
+                    System.Threading.Thread.Sleep(500);
+                    TimeSpan cpu = System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime;
+                    System.Threading.Thread.Sleep(1000);
+                    Assert.True(System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime - cpu < TimeSpan.FromMilliseconds(500));
                 }
                 finally
                 {
-                    // The server goes before its client: a client closing first leaves the server's receive loop to show a socket error
                     server.Dispose();
                     client.Close();
                     h.Ui(() => Global.timerRx.Enabled = true);

@@ -115,7 +115,7 @@ namespace SolteRia.PythonScriptingLib
             }
         }
 
-        public void WaitForData(System.Net.Sockets.Socket soc)
+        public void WaitForData(System.Net.Sockets.Socket soc, CSocketPacket theSocPkt = null)
         {
             try
             {
@@ -123,8 +123,12 @@ namespace SolteRia.PythonScriptingLib
                 {
                     pfnReceiveDataCallBack = new AsyncCallback(OnDataReceived);
                 }
-                CSocketPacket theSocPkt = new CSocketPacket ();
-                theSocPkt.sckComm = soc;
+                //A packet received in part goes on in the same buffer
+                if (theSocPkt == null)
+                {
+                    theSocPkt = new CSocketPacket ();
+                    theSocPkt.sckComm = soc;
+                }
                 //Start listening to the data asynchronously
                 soc.BeginReceive (theSocPkt.dataBuffer, theSocPkt.byteCount, theSocPkt.dataBuffer.Length - theSocPkt.byteCount, 
                                         SocketFlags.None, 
@@ -144,15 +148,23 @@ namespace SolteRia.PythonScriptingLib
             {
                 CSocketPacket theSockId = (CSocketPacket)asyn.AsyncState ;
                 int iRx  = theSockId.sckComm.EndReceive (asyn);
+                //The client closed the connection
+                if (iRx == 0)
+                    return;
                 theSockId.byteCount += iRx;
 
-                if (theSockId.byteCount > 2 * sizeof(UInt16))
+                //Each whole packet received is processed, the rest waits for its remaining bytes
+                while (theSockId.byteCount > 2 * sizeof(UInt16))
                 {
                     cPacketData packetReceived = new cPacketData();
                     packetReceived.fromByteArray(theSockId.dataBuffer, theSockId.byteCount);
+                    int PacketLength = packetReceived.Length;
 
-                    if (packetReceived.Length == theSockId.byteCount)
+                    if (PacketLength >= 2 * sizeof(UInt16) && PacketLength <= theSockId.byteCount)
                     {
+                        packetReceived = new cPacketData();
+                        packetReceived.fromByteArray(theSockId.dataBuffer, PacketLength);
+
                         // perform actions here
                         if (packetReceived.PacketType == cPacketData.ePacketType.SERIAL_COMMAND)
                         {
@@ -170,15 +182,20 @@ namespace SolteRia.PythonScriptingLib
                             packetReceived.DecodePacket_Print(out Text, out Color);
                             PythonScript.Print(Text, Color);
                         }
+
+                        theSockId.byteCount -= PacketLength;
+                        System.Array.Copy(theSockId.dataBuffer, PacketLength, theSockId.dataBuffer, 0, theSockId.byteCount);
                     }
-                    else if (packetReceived.Length > theSockId.dataBuffer.Length)
+                    else
                     {
-                        System.Array.Resize<byte>(ref theSockId.dataBuffer, packetReceived.Length + 1);
+                        if (packetReceived.Length > theSockId.dataBuffer.Length)
+                            System.Array.Resize<byte>(ref theSockId.dataBuffer, packetReceived.Length + 1);
+                        break;
                     }
 
                 }
 
-                WaitForData(CommSocket);
+                WaitForData(CommSocket, theSockId);
             }
             catch(ObjectDisposedException )
             {
@@ -242,7 +259,7 @@ namespace SolteRia.PythonScriptingLib
                 Length = (UInt16)(data[2] << 8);
                 Length |= data[3];
             }
-            if (size > 3 * sizeof(ushort))
+            if (size > 2 * sizeof(ushort))
             {
                 Data = new byte[size - 2 * sizeof(ushort)];
                 System.Array.Copy(data, 2 * sizeof(ushort), Data, 0, size - 2 * sizeof(ushort));

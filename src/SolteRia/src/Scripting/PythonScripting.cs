@@ -184,7 +184,7 @@ namespace SolteRia.PythonScriptingLib
             value = value.Replace("[CR]", "\r");
             value = value.Replace("[LF]", "\n");
             value = value.Replace("[EOT]", "\u0004");
-            value = value.Replace("[CRLFEOT]", "\u0004");
+            value = value.Replace("[CRLFEOT]", "\r\n\u0004");
 
             StringToWait = value;
 
@@ -565,7 +565,7 @@ namespace SolteRia.PythonScriptingLib
             else if (Handshake == 2) Port.Handshake = System.IO.Ports.Handshake.XOnXOff;
             else Port.Handshake = System.IO.Ports.Handshake.None;
 
-            if (StopBits < 0 || StopBits > 3)
+            if (StopBits < 1 || StopBits > 3)
             {
                 Error_Description = "Syntax error in command 'SerialOpen()'" + Environment.NewLine +
                                     "Parameter 6 value out of range";
@@ -628,12 +628,12 @@ namespace SolteRia.PythonScriptingLib
             }
 
             // Process and send the data
-            DataToSend = DataToSend.Replace("[CRLF]", "\r\n");
+            DataToSend = DataToSend.Trim().Replace("[CRLF]", "\r\n");
             DataToSend = DataToSend.Replace("[CR]", "\r");
             DataToSend = DataToSend.Replace("[LF]", "\n");
             DataToSend = DataToSend.Replace("[EOT]", "\u0004");
-            DataToSend = DataToSend.Replace("[CRLFEOT]", "\u0004");
-            OpenedPorts[n].Comm.SendCommand(DataToSend.Trim(), false);
+            DataToSend = DataToSend.Replace("[CRLFEOT]", "\r\n\u0004");
+            OpenedPorts[n].Comm.SendCommand(DataToSend, false);
 
             return true;
         }
@@ -681,10 +681,10 @@ namespace SolteRia.PythonScriptingLib
             ExpectedResponse = ExpectedResponse.Replace("[CR]", "\r");
             ExpectedResponse = ExpectedResponse.Replace("[LF]", "\n");
             ExpectedResponse = ExpectedResponse.Replace("[EOT]", "\u0004");
-            ExpectedResponse = ExpectedResponse.Replace("[CRLFEOT]", "\u0004");
+            ExpectedResponse = ExpectedResponse.Replace("[CRLFEOT]", "\r\n\u0004");
 
             // Check if it is a comparison returnig true or exact comparison
-            if (ExpectedResponse[0] == '*')
+            if (ExpectedResponse.StartsWith("*"))
             {
                 ExpectedResponse = ExpectedResponse.Substring(1);
                 ComparisonReturningTrue = false;
@@ -850,10 +850,9 @@ namespace SolteRia.PythonScriptingLib
             try
             {
                 // Execute external process
-                if (WaitToComplete)
-                    Process.Start(ProgramPath, Arguments).WaitForExit();
-                else
-                    Process.Start(ProgramPath, Arguments);
+                using (Process External = Process.Start(ProgramPath, Arguments))
+                    if (WaitToComplete)
+                        External.WaitForExit();
 
                 return true;
             }
@@ -899,7 +898,7 @@ namespace SolteRia.PythonScriptingLib
 
             // Reset the flags
             TimeoutError = false;
-            SyntaxError = true;
+            SyntaxError = false;
 
             if (command == "BUSFREE" || command.Contains("BUSGET"))
             {
@@ -1114,6 +1113,7 @@ namespace SolteRia.PythonScriptingLib
                 frmCIE1931.Enabled = true;
                 frmCIE1931.Visible = true;
                 frmCIE1931.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+                frmCIE1931.FormClosed += (s, e) => frmCIE1931 = null;  // closed by the user: shown anew when needed
                 frmCIE1931.StartPosition = FormStartPosition.CenterScreen;
 
                 CIEchartCtrl OpenCIE = new CIEchartCtrl();
@@ -1214,6 +1214,7 @@ namespace SolteRia.PythonScriptingLib
                 frmCIE1976.Enabled = true;
                 frmCIE1976.Visible = true;
                 frmCIE1976.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+                frmCIE1976.FormClosed += (s, e) => frmCIE1976 = null;  // closed by the user: shown anew when needed
                 frmCIE1976.StartPosition = FormStartPosition.CenterScreen;
 
                 CIE1976chartCtl OpenCIE = new CIE1976chartCtl();
