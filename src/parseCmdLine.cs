@@ -75,7 +75,7 @@ namespace SolteRia
 
                         if (i < args.Count() - 1)
                         {
-                            if (args[i + 1][0] != '-')  // might not be a ']-"
+                            if (!args[i + 1].StartsWith("-"))  // might not be a ']-"
                             {
                                 param_value = args[i + 1];
                             }
@@ -216,7 +216,7 @@ namespace SolteRia
 
                 if (i < args.Count() - 1)
                 {
-                    if (args[i + 1][0] != '-')
+                    if (!args[i + 1].StartsWith("-"))
                     {
                         param_value = args[i + 1];
                     }
@@ -678,7 +678,15 @@ namespace SolteRia
                 RebootedExternal = false;
 
                 // Read from input stream (like keyboard)
-                InputLine = Console.ReadLine().Replace("\n", "").Replace("\r", "").Trim();
+                InputLine = Console.ReadLine();
+
+                // End of the input stream ends the session as QUIT does
+                if (InputLine == null)
+                {
+                    return;
+                }
+
+                InputLine = InputLine.Replace("\n", "").Replace("\r", "").Trim();
 
                 if (InputLine.Length > 0)
                 {
@@ -784,12 +792,13 @@ namespace SolteRia
 
                         LogFileName = LogFileName.Replace("[MYDOCUMENTS]", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal));
                         LogFileName = LogFileName.Replace("[DESKTOP]", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
+                        LogFileName = Path.GetFullPath(LogFileName);
 
                         string dir_path = Path.GetDirectoryName(LogFileName);
                         if (!Directory.Exists(dir_path))
                         {
                             Console.WriteLine("ERROR: Unable to start Logging. Bad file path '" + dir_path + "'");
-                            return;
+                            continue;
                         }
 
                         // Validate file name for future file writings
@@ -799,7 +808,7 @@ namespace SolteRia
                         if (filename.Trim().Length == 0)
                         {
                             Console.WriteLine("ERROR: Unable to start Logging. Bad file name '" + filename + "'");
-                            return;
+                            continue;
                         }
 
                         Global.Logging_File = Path.GetFullPath(Path.Combine(dir_path, filename));

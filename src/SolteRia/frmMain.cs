@@ -641,7 +641,9 @@ namespace SolteRia
 					if (lstPorts.Items[i].ToString().Length > Ls.Length)
 						Ls = lstPorts.Items[i].ToString();
 				}
-				SizeF L = this.CreateGraphics().MeasureString(Ls, lstPorts.Font);
+				Graphics Gr = this.CreateGraphics();
+				SizeF L = Gr.MeasureString(Ls, lstPorts.Font);
+				Gr.Dispose();
 
 				lstPorts.DropDownWidth = (int)L.Width + 3;
 				lstPorts.Width = (int)L.Width + 25;
@@ -946,8 +948,8 @@ namespace SolteRia
 			//  2 - Access denied from master device
 
 			string Command = "";
-			if (SerialNumber.Length > 4) Command = "BUSGET" + string.Format("{0:000000}", SerialNumber);
-			else Command = "BUSGET" + string.Format("{0:0000}", SerialNumber);
+			if (SerialNumber.Length > 4) Command = "BUSGET" + SerialNumber.PadLeft(6, '0');
+			else Command = "BUSGET" + SerialNumber.PadLeft(4, '0');
 
 			if (Global.Comm.SendCommand(Command, true))
 			{
@@ -1048,10 +1050,12 @@ namespace SolteRia
 
 
 			//  FIND SELECTED DEVICE
+			if (lstPorts.SelectedIndex == -1) goto early_out;
 			for (int i = 0; i < Global.AvailableDevices.Count; i++)
 			{
 				string D = lstPorts.Items[lstPorts.SelectedIndex].ToString();
-				if (D.Contains(Global.AvailableDevices[i].PortName) && D.Contains(Global.AvailableDevices[i].SN))
+				string P = Global.AvailableDevices[i].PortName;
+				if ((D == P || D.EndsWith("(" + P + ")")) && D.Contains(Global.AvailableDevices[i].SN))
 				{
 					Global.Device_PortID = i;
 					break;
@@ -1606,7 +1610,15 @@ namespace SolteRia
 				if (!Global.isWindows)
 					Data = Data.Replace("\\", "/").Replace("//", "/");
 
-				Data = Path.GetFullPath(Data);
+				try
+				{
+					Data = Path.GetFullPath(Data);
+				}
+				catch (Exception)
+				{
+					MessageBox.Show(this, "Unable to start Logging." + Environment.NewLine + "Bad file path '" + Data + "'", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return false;
+				}
 
 				string Dir = Path.GetDirectoryName(Data);
 				if (!Directory.Exists(Dir))
@@ -1929,14 +1941,14 @@ namespace SolteRia
 				{
 					if (openFile.FileName != "")
 					{
-						StreamWriter newFile = new StreamWriter(openFile.FileName);
-						newFile.Write(txtLog.Text);
-						newFile.Close();
+						using (StreamWriter newFile = new StreamWriter(openFile.FileName))
+							newFile.Write(txtLog.Text);
 					}
 				}
 			}
 			catch
 			{
+				MessageBox.Show(this, "Unable to save the file." + Environment.NewLine + "Please, ensure that you have enough permissions to write to this file or folder.", "Saving error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				this.Enabled = true;
 				this.Cursor = Cursors.Default;
 				return;
@@ -1997,7 +2009,10 @@ namespace SolteRia
 							pDoc.Print();
 						}
 					}
-					catch { }
+					catch (Exception ex)
+					{
+						MessageBox.Show(this, "Unable to print the log." + Environment.NewLine + ex.Message, "Printing error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					}
 				}
 				else
 					MessageBox.Show(this, "The printer selected is not available!", "Printing error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -2081,6 +2096,7 @@ namespace SolteRia
 				if (i >= Priting_CurrentLine)
 				{
 					txtLog.SelectionStart = txtIndex+1;
+					brSolid.Dispose();
 					brSolid = new SolidBrush(txtLog.SelectionColor);
 					e.Graphics.DrawString(seg[i], fnt, brSolid, x, posy, new StringFormat());
 
@@ -2294,9 +2310,8 @@ namespace SolteRia
 		private void RecentScriptsList_Fill()
 		{
 			//  Fill the drop-down list with recently used scripts, most recent first.
-			if (Global.RecentScripts.Count() == 0) return;
-
 			btnRunScript.DropDownItems.Clear();
+			if (Global.RecentScripts.Count() == 0) return;
 			for (int i = 0; i < Global.RecentScripts.Count(); i++)
 			{
 				int aux = (Global.RecentScripts.Count() - 1 - i);
@@ -2349,7 +2364,11 @@ namespace SolteRia
 			if (File.Exists(Global.RecentScripts[scriptIndex]) == false)
 			{
 				if (MessageBox.Show(this, "This script is no longer available or cannot be opened." + Environment.NewLine + "Would you like to remove it from the recent list?", "Remove?", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+				{
 					Global.RecentScripts.RemoveAt(scriptIndex);
+					if (isFormOpened("frmScriptEditor"))
+						ScriptEditor.UpdateRecentScriptsList();
+				}
 				return;
 			}
 
@@ -2370,6 +2389,8 @@ namespace SolteRia
 
 		private void btnRunScript_DropDownOpening(object sender, EventArgs e)
 		{
+			btnRunScript.DropDown.KeyDown -= btnRunScript_DropDown_KeyDown;
+			btnRunScript.DropDown.KeyUp -= btnRunScript_DropDown_KeyUp;
 			btnRunScript.DropDown.KeyDown += new System.Windows.Forms.KeyEventHandler(btnRunScript_DropDown_KeyDown);
 			btnRunScript.DropDown.KeyUp += new System.Windows.Forms.KeyEventHandler(btnRunScript_DropDown_KeyUp);
 
@@ -2802,6 +2823,7 @@ namespace SolteRia
 						if (NewLocation.X < 0) NewLocation.X = 0;
 						if ((NewLocation.Y + ScriptEditor.Height) > screenSize.Height) NewLocation.Y = screenSize.Height - ScriptEditor.Height;
 						if (NewLocation.Y < 0) NewLocation.Y = 0;
+						ScriptEditor.Location = NewLocation;
 					}
 
 					if (rFlag_RecentCommands_Open && !isFormOpened("frmCommands"))
@@ -2868,7 +2890,7 @@ namespace SolteRia
 					for (i = Pos; i > 0; i--)
 						if (TMP[i - 1] <= 32) break;
 
-					for (k = Pos; k < TMP.Length; k++)
+					for (k = Pos; k < TMP.Length - 1; k++)
 						if (TMP[k + 1] <= 32) break;
 
 					if (k == i) return;
@@ -2964,11 +2986,11 @@ namespace SolteRia
 				{
 					Bitmap imgBase = new Bitmap(panelInfo.Width, panelInfo.Height);
 					Graphics g = Graphics.FromImage(imgBase);
+					g.CopyFromScreen(this.PointToScreen(panelInfo.Location), new Point(0, 0), panelInfo.Size);
 
 					Bitmap imgNew = new Bitmap(imgBase);
 					Graphics gNew = Graphics.FromImage(imgNew);
 
-					g.CopyFromScreen(this.PointToScreen(panelInfo.Location), new Point(0, 0), panelInfo.Size);
 					gNew.DrawRectangle(new Pen(Color.LightGray), 0, 0, panelInfo.Width - 1, panelInfo.Height - 1);
 
 					panelInfo.BackgroundImage = imgNew;

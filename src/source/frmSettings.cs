@@ -59,6 +59,12 @@ namespace SolteRia
                     return;
                 }
 
+                if (txtloggingPath.Text.IndexOfAny(Path.GetInvalidPathChars()) != -1)
+                {
+                    MessageBox.Show(this, "Destination path for logging file does not exists", "Logging file not set", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
+
                 string sPath = Path.GetDirectoryName(txtloggingPath.Text);
                 string sFile = Path.GetFileName(txtloggingPath.Text);
                 if (Path.GetExtension(txtloggingPath.Text).Length == 0)

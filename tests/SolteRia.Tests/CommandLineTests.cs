@@ -40,8 +40,21 @@ namespace SolteRia.Tests
             Assert.Matches(new Regex(@"Connected to " + Harness.Port + @" @ [1-9]\d* baud"), Printed());
             program.StandardInput.WriteLine("GETSERIAL");
             Harness.Poll(() => Printed().Contains("\n" + Harness.Serial + "\n"), 15000, Printed);
-            program.StandardInput.WriteLine("QUIT");
+
+            // A log in a folder that is not there is refused and the session goes on; a plain file name logs beside
+            program.StandardInput.WriteLine("LOGON:/no/such/folder/console.log");
+            Harness.Poll(() => Printed().Contains("ERROR: Unable to start Logging. Bad file path '/no/such/folder'"), 15000, Printed);
+            string log = Path.GetFullPath("console-test.log");
+            File.Delete(log);
+            program.StandardInput.WriteLine("LOGON:console-test.log");
+            program.StandardInput.WriteLine("GETNFIB");
+            Harness.Poll(() => File.Exists(log) && File.ReadAllText(log).Contains("20"), 15000, Printed);
+
+            // The end of the input ends the session as QUIT does
+            program.StandardInput.Close();
             Harness.WaitForEnd(program, output);
+            Assert.Equal(0, program.ExitCode);
+            File.Delete(log);
         }
 
         [Fact]

@@ -72,6 +72,26 @@ namespace SolteRia.Tests
         }
 
         [Fact]
+        public void MissingScriptRemovedFromTheRecentList()
+        {
+            var recent = new System.Collections.Generic.List<string>(Global.RecentScripts);
+            frmMain main = h.StartMain();
+            try
+            {
+                Global.RecentScripts.Clear();
+                Global.RecentScripts.Add(Harness.TempFile("gone.fcs"));
+                var run = Harness.Field<ToolStripSplitButton>(main, "btnRunScript");
+                h.Ui(() => Harness.Call(main, "btnRunScript_DropDownOpening", run, EventArgs.Empty));
+                h.Post(() => Harness.Call(main, "btnRunScriptList_Click", run.DropDownItems[0], EventArgs.Empty));
+                Assert.Contains("no longer available", h.AnswerMessageBox(DialogResult.Yes));
+                h.PollUi(() => Global.RecentScripts.Count == 0);
+                h.Ui(() => Harness.Call(main, "btnRunScript_DropDownOpening", run, EventArgs.Empty));
+                Assert.Equal(0, h.Ui(() => run.DropDownItems.Count));
+            }
+            finally { Global.RecentScripts.Clear(); Global.RecentScripts.AddRange(recent); h.Close(main); }
+        }
+
+        [Fact]
         public void SyntaxErrorStopsWithItsLineAndStopEndsARunningScript()
         {
             frmMain main = h.StartMain();

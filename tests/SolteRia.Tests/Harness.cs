@@ -59,7 +59,7 @@ namespace SolteRia.Tests
             try { File.Delete(Port); File.Delete(OtherPort); } catch { }
         }
 
-        private static Process StartStandIn(string link, string serial, string hardware) =>
+        public static Process StartStandIn(string link, string serial, string hardware) =>
             Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "altelix_device.py") + "\" --link " + link + " --serial " + serial + " --hw \"" + hardware + "\"") { UseShellExecute = false });
 
         private static string FindRoot()

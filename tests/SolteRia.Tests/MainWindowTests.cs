@@ -46,16 +46,35 @@ namespace SolteRia.Tests
         public void PortWithoutAnAltelixDeviceIsRefused()
         {
             Global.DeviceDetection = false;
+            // Two ports, one name the beginning of the other (the later one is listed first)
+            const string longerPort = "/dev/ttyUSB60", shorterPort = "/dev/ttyUSB6";
+            var longer = Harness.StartStandIn(longerPort, "6060", "Altelix 5-F");
+            Harness.Poll(() => File.Exists(longerPort));
+            var shorter = Harness.StartStandIn(shorterPort, "6666", "Altelix 5-F");
+            Harness.Poll(() => File.Exists(shorterPort));
             frmMain main = h.StartMain();
             try
             {
+                // Nothing picked: Connect asks for a device
+                h.Ui(() => { Harness.Field<ToolStripComboBox>(main, "lstPorts").SelectedIndex = -1; Harness.Call(main, "btnConnect_Click", null, EventArgs.Empty); });
+                Assert.Equal("Please, select a device...", h.Ui(() => Harness.Field<ToolStripStatusLabel>(main, "lblStatus").Text));
+
                 h.Connect(main, Harness.OtherPort, answerLater: true);
                 Assert.Contains("Unable to identify a valid Altelix device connected to " + Harness.OtherPort, h.AnswerMessageBox(DialogResult.OK));
                 h.PollUi(() => main.Enabled);
                 Assert.False(h.Ui(() => Harness.Field<ToolStripButton>(main, "btnDisconnect").Visible));
                 Assert.Equal(Global.eDeviceStatus.NOT_DETECTED, Global.AvailableDevices.First(d => d.PortName == Harness.OtherPort).Status);
+
+                // The port picked is the one opened
+                h.Connect(main, longerPort);
+                Assert.Contains(longerPort + " @ 57600 baud, SN:6060", h.Ui(() => Harness.Field<ToolStripStatusLabel>(main, "lblStatus").Text));
             }
-            finally { Global.DeviceDetection = true; h.Close(main); }
+            finally
+            {
+                Global.DeviceDetection = true;
+                try { h.Close(main); }
+                finally { File.Delete(longerPort); File.Delete(shorterPort); longer.Kill(); shorter.Kill(); }
+            }
         }
 
         [Fact]
