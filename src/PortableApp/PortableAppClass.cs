@@ -54,7 +54,7 @@ namespace PortableApp
         private void CreateDirectoryTree(String path)
         {
             String[] SplitPath = path.Split(new Char[] { Path.DirectorySeparatorChar });
-            String CurPath = (isWindows ? SplitPath[0] : "/");
+            String CurPath = (isWindows ? SplitPath[0] + Path.DirectorySeparatorChar : "/");
             if (!Directory.Exists(CurPath)) Directory.CreateDirectory(CurPath);
             for (Int32 i = 1; i < SplitPath.Length; i++)
             {
@@ -123,15 +123,16 @@ namespace PortableApp
             {
                 //Detect Version of App
                 FileVersionInfo VerInfo = FileVersionInfo.GetVersionInfo(LocalExecutablePath);
-                Version AppVersion = new Version(VerInfo.FileVersion);
+                Version AppVersion;
+                Version.TryParse(VerInfo.FileVersion, out AppVersion);
                 this.AppVersion = VerInfo.FileVersion;
 
                 if (File.Exists(ExePathToCopy))
                 {
                     FileVersionInfo PortableVerInfo = FileVersionInfo.GetVersionInfo(ExePathToCopy);
-                    if (PortableVerInfo.FileVersion != null)
+                    Version PortableVersion;
+                    if (Version.TryParse(PortableVerInfo.FileVersion, out PortableVersion))
                     {
-                        Version PortableVersion = new Version(PortableVerInfo.FileVersion);
                         if (PortableVersion.CompareTo(AppVersion) == 1)
                         {
                             //Found a high version
@@ -229,7 +230,7 @@ namespace PortableApp
                         using (StreamReader reader = new StreamReader(Path.GetFullPath(portableIniPath)))
                         {
                             Txt = reader.ReadLine();
-                            while (!reader.EndOfStream)
+                            while (Txt != null)
                             {
                                 Txt = Txt.Trim();
                                 //Check in which section we are
