@@ -409,7 +409,7 @@ namespace SolteRia
                 if (Data.Length > 0)
                 {
                     // Always remove EOT
-                    Data = Data.Replace(System.Convert.ToString((char)4), "");
+                    Data = Data.Replace("\u0004", "");
 
                     // Output to console
                     Console.Write(Data);
@@ -552,13 +552,13 @@ namespace SolteRia
                             if (Global.Device_Hw.Trim().Length > 0)
                             {
 
-                                if (Global.Device_Hw.Contains("" + '\r' + '\n' + '\x0004' + ""))   // "\r\n\x04"
+                                if (Global.Device_Hw.Contains("\r\n\u0004"))
                                 {
-                                    Global.DevEORF = "" + '\r' + '\n' + '\x0004' + "";
+                                    Global.DevEORF = "\r\n\u0004";
                                 }
-                                else if (Global.Device_Hw.Contains("" + '\r' + '\n' + ""))   // "\x0D\x0A"
+                                else if (Global.Device_Hw.Contains("\r\n"))
                                 {
-                                    Global.DevEORF = "" + '\r' + '\n' + "";
+                                    Global.DevEORF = "\r\n";
                                 }
 
                                 Global.Device_Hw = Global.Device_Hw.Replace(Global.DevEORF, "");
@@ -592,7 +592,7 @@ namespace SolteRia
             if (Data.Length > 0)
             {
                 // Always remove EOT
-                Data = Data.Replace(System.Convert.ToString((char)4), "");
+                Data = Data.Replace("\u0004", "");
 
                 // Output to console
                 Console.Write(Data);
@@ -624,7 +624,7 @@ namespace SolteRia
                 }
 
                 // Always remove EOT
-                Data = Data.Replace(System.Convert.ToString((char)4), "");
+                Data = Data.Replace("\u0004", "");
 
                 // Output to console
                 Console.Write(Data);

@@ -1203,7 +1203,7 @@ namespace CIE1976chartLib
 
         private void Plot_Grid(ref Graphics g)
         {
-            Pen pencil = new Pen(Color.FromArgb(120, (int)vGridColor.R, (int)vGridColor.G, (int)vGridColor.B), 1);
+            Pen pencil = new Pen(Color.FromArgb(120, vGridColor.R, vGridColor.G, vGridColor.B), 1);
             float[] values = { 1f, 1f };
             pencil.DashPattern = values;
 
@@ -1229,7 +1229,7 @@ namespace CIE1976chartLib
 
         private void Plot_ChartEdges(ref Graphics g)
         {
-            Pen pencil = new Pen(Color.FromArgb(this.Enabled ? 130 : 60, (int)vForeColor.R, (int)vForeColor.G, (int)vForeColor.B), 1);
+            Pen pencil = new Pen(Color.FromArgb(this.Enabled ? 130 : 60, vForeColor.R, vForeColor.G, vForeColor.B), 1);
             float Xfactor = Graph_Width / (GraphData_Upend - GraphData_Upini);
             float Yfactor = Graph_Height / (GraphData_Vpend - GraphData_Vpini);
             for (int i = 0; i < upDiag.Length - 1; i++)
@@ -1245,7 +1245,7 @@ namespace CIE1976chartLib
         {
             if (Vectors.Count() > 0)
             {
-                Pen pencil = new Pen(Color.FromArgb(130, (int)vForeColor.R, (int)vForeColor.G, (int)vForeColor.B), 1);
+                Pen pencil = new Pen(Color.FromArgb(130, vForeColor.R, vForeColor.G, vForeColor.B), 1);
                 float Xfactor = Graph_Width / (GraphData_Upend - GraphData_Upini);
                 float Yfactor = Graph_Height / (GraphData_Vpend - GraphData_Vpini);
                 for (int x = 0; x < Vectors.Count(); x++)
@@ -1451,7 +1451,7 @@ namespace CIE1976chartLib
         {
             int alpha = this.Enabled ? 180 : 100;
             Pen pencil = new Pen(Color.FromArgb(alpha, (vForeColor)), 1);
-            Brush brush = new SolidBrush(Color.FromArgb(alpha, (int)(vForeColor.R * 0.5), (int)(vForeColor.G * 0.5), (int)vForeColor.B));
+            Brush brush = new SolidBrush(Color.FromArgb(alpha, (int)(vForeColor.R * 0.5), (int)(vForeColor.G * 0.5), vForeColor.B));
             Font f = new Font("Arial", 6, FontStyle.Regular);
             bool pb = true;
 

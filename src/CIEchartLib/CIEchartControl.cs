@@ -1160,8 +1160,8 @@ namespace CIEchartLib
         {
             int alpha_level = (Enabled ? 255 : 110);
 
-            Pen pOut = new Pen(Color.FromArgb(alpha_level, (int)vForeColor.R, (int)vForeColor.G, (int)vForeColor.B), (float)1.0);
-            Brush brushOut = new SolidBrush(Color.FromArgb(alpha_level, (int)vForeColor.R, (int)vForeColor.G, (int)vForeColor.B));
+            Pen pOut = new Pen(Color.FromArgb(alpha_level, vForeColor.R, vForeColor.G, vForeColor.B), (float)1.0);
+            Brush brushOut = new SolidBrush(Color.FromArgb(alpha_level, vForeColor.R, vForeColor.G, vForeColor.B));
             g.DrawLine(pOut, Graph_Xpos, Graph_Ypos + Graph_Height, Graph_Xpos + Graph_Width, Graph_Ypos + Graph_Height);
 
             float aX = Graph_Width / (GraphData_Xend - GraphData_Xini);
@@ -1218,7 +1218,7 @@ namespace CIEchartLib
 
         private void Plot_Grid(ref Graphics g)
         {
-            Pen MyLT = new Pen((Color.FromArgb(120, (int)vGridColor.R, (int)vGridColor.G, (int)vGridColor.B)), (float)1.0);
+            Pen MyLT = new Pen((Color.FromArgb(120, vGridColor.R, vGridColor.G, vGridColor.B)), (float)1.0);
             float[] dashValues = { 1, 1 };
             MyLT.DashPattern = dashValues;
 
@@ -1247,7 +1247,7 @@ namespace CIEchartLib
         /// </summary>
         private void Plot_ChartEdges(ref Graphics g)
         {
-            Pen MyBlackPen = new Pen(Color.FromArgb(Enabled ? 130 : 60, (int)vForeColor.R, (int)vForeColor.G, (int)vForeColor.B), (float)1.0);
+            Pen MyBlackPen = new Pen(Color.FromArgb(Enabled ? 130 : 60, vForeColor.R, vForeColor.G, vForeColor.B), (float)1.0);
             float aX = Graph_Width / (GraphData_Xend - GraphData_Xini);
             float aY = Graph_Height / (GraphData_Yend - GraphData_Yini);
 
@@ -1268,7 +1268,7 @@ namespace CIEchartLib
         {
             if (Vectors.Count() > 0)
             {
-                Pen MyBlackPen = new Pen(Color.FromArgb(130, (int)vForeColor.R, (int)vForeColor.G, (int)vForeColor.B), (float)1.0);
+                Pen MyBlackPen = new Pen(Color.FromArgb(130, vForeColor.R, vForeColor.G, vForeColor.B), (float)1.0);
                 float aX = Graph_Width / (GraphData_Xend - GraphData_Xini);
                 float aY = Graph_Height / (GraphData_Yend - GraphData_Yini);
 
@@ -1515,13 +1515,13 @@ namespace CIEchartLib
         {
             int alpha_level = (Enabled ? 180 : 100);
 
-            Pen pOut = new Pen(Color.FromArgb(alpha_level, (int)vForeColor.R, (int)vForeColor.G, (int)vForeColor.B), (float)1.0);
-            Brush brushOut = new SolidBrush(Color.FromArgb(alpha_level, (int)(vForeColor.R * 0.5), (int)(vForeColor.G * 0.5), (int)vForeColor.B));
+            Pen pOut = new Pen(Color.FromArgb(alpha_level, vForeColor.R, vForeColor.G, vForeColor.B), (float)1.0);
+            Brush brushOut = new SolidBrush(Color.FromArgb(alpha_level, (int)(vForeColor.R * 0.5), (int)(vForeColor.G * 0.5), vForeColor.B));
             Font legendFont = new Font("Arial", 6, FontStyle.Regular);
 
             float x, y, xWLoffset;
             int k = 80;
-            Boolean flag = true;
+            Boolean ShowLabel = true;
 
             // Offset from the chart
             const float tOffset = (float)0.33333334;
@@ -1544,7 +1544,7 @@ namespace CIEchartLib
                 {
                     g.DrawLine(pOut, Graph_Xpos + (xDiag[k] - GraphData_Xini) * bX, Graph_Ypos + Graph_Height - (yDiag[k] - GraphData_Yini) * bY, x, y);
 
-                    if (flag)
+                    if (ShowLabel)
                     {
                         if (wlDiag[k] <= 520)
                         {
@@ -1563,7 +1563,7 @@ namespace CIEchartLib
                         }
                     }
 
-                    flag = !flag;
+                    ShowLabel = !ShowLabel;
                 }
 
                 k += wlStep;

@@ -3008,8 +3008,8 @@ namespace SolteRia
             catch { }
         }
 
-        public static int Settings_WinWidth = 790;
-        public static int Settings_WinHeight = 500;
+        public static int Settings_WinWidth = MIN_WIN_WIDTH;
+        public static int Settings_WinHeight = MIN_WIN_HEIGHT;
         public static int Settings_WinTop = 0;
         public static int Settings_WinLeft = 0;
         public static bool Settings_PrintTimestampOnSend = false;
@@ -3235,11 +3235,11 @@ namespace SolteRia
                             }
                             else if (Param == "LoggingTx")
                             {
-                                Global.Logging_Tx = Value == "1" ? true : false;
+                                Global.Logging_Tx = Value == "1";
                             }
                             else if (Param == "LoggingRx")
                             {
-                                Global.Logging_Rx = Value == "1" ? true : false;
+                                Global.Logging_Rx = Value == "1";
                             }
                         }
                         else if (txtIniSect == 3) //Recent scripts
@@ -3434,10 +3434,10 @@ namespace SolteRia
 
             try
             {
-                if (HwDescription == ("FLAVICT"))
+                if (HwDescription == "FLAVICT")
                     return eDeviceType.ICT;
 
-                if (HwDescription == ("LAV4FUNC"))
+                if (HwDescription == "LAV4FUNC")
                     return eDeviceType.FUNCTIONAL;
 
                 //From here comes Semantic Versioning (2.0.0)
@@ -3540,7 +3540,7 @@ namespace SolteRia
 
 
             int i = 1;
-            while (File.Exists(Path.Combine(directory, filename + "_" + i.ToString() + extension)) && (i < MIN_WIN_HEIGHT)) { i++; }
+            while (File.Exists(Path.Combine(directory, filename + "_" + i.ToString() + extension)) && (i < 500)) { i++; }
 
             return Path.Combine(directory, filename + "_" + i.ToString() + extension);
         }
@@ -3564,13 +3564,13 @@ namespace SolteRia
                 {
                     //Button and StatusBar use a gray color highlighting a blue boder when the cursor is over it, we want to avoid this.
                     if (ctrl.BackColor == System.Drawing.SystemColors.Control)
-                        ctrl.BackColor = System.Drawing.Color.FromArgb((int)240, (int)240, (int)240);
+                        ctrl.BackColor = System.Drawing.Color.FromArgb(240, 240, 240);
                 }
                 //Other controls that also have the same inconsistency
                 else if (ctrl.GetType() == typeof(System.Windows.Forms.Panel))
                 {
                     if (ctrl.BackColor == System.Drawing.SystemColors.Control)
-                        ctrl.BackColor = System.Drawing.Color.FromArgb((int)240, (int)240, (int)240);
+                        ctrl.BackColor = System.Drawing.Color.FromArgb(240, 240, 240);
 
                     ColorizeControls(ctrl.Controls);
                 }
@@ -3580,14 +3580,14 @@ namespace SolteRia
                     System.Windows.Forms.TabControl tempTabControl = ctrl as System.Windows.Forms.TabControl;
                     foreach (System.Windows.Forms.TabPage tempTabPag in tempTabControl.TabPages)
                     {
-                        tempTabPag.BackColor = System.Drawing.Color.FromArgb((int)240, (int)240, (int)240);
+                        tempTabPag.BackColor = System.Drawing.Color.FromArgb(240, 240, 240);
                         ColorizeControls(tempTabPag.Controls);
                     }
                 }
                 else if (ctrl.GetType() == typeof(System.Windows.Forms.GroupBox))
                 {
                     if (ctrl.BackColor == System.Drawing.SystemColors.Control)
-                        ctrl.BackColor = System.Drawing.Color.FromArgb((int)240, (int)240, (int)240);
+                        ctrl.BackColor = System.Drawing.Color.FromArgb(240, 240, 240);
 
                     ColorizeControls(ctrl.Controls);
                 }

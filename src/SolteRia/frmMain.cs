@@ -74,9 +74,9 @@ namespace SolteRia
 		{
 			PortableAppClass PA = new PortableAppClass(this);
 
-			if (PA.isPortableApp(Application.ExecutablePath, "Terminal"))
+			if (PA.isPortableApp(Application.ExecutablePath, Global.AppDataFolder))
 			{
-				PA.LoadAppSettings(Application.ExecutablePath, "Terminal");
+				PA.LoadAppSettings(Application.ExecutablePath, Global.AppDataFolder);
 				Global.AppData = PA.GetAppDataPath();
 				Global.isPortable = true;
                 this.Text = "SolteRia v" + Application.ProductVersion + " (portable) - © Altelix Enterprises Ltd.";
@@ -92,20 +92,20 @@ namespace SolteRia
 						Global.AppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 						if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix")))
 							Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix"));
-						if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", "Terminal")))
-							Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", "Terminal"));
-						if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", "Terminal", "sessions")))
-							Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", "Terminal", "sessions"));
+						if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder)))
+							Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder));
+						if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder, "sessions")))
+							Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder, "sessions"));
 					}
 					else
 					{
 						Global.AppData = Path.Combine("/", "etc");
 						if (!Directory.Exists(Path.Combine(Global.AppData, "altelix")))
 							Directory.CreateDirectory(Path.Combine(Global.AppData, "altelix"));
-						if (!Directory.Exists(Path.Combine(Global.AppData, "altelix", "Terminal".ToLower())))
-							Directory.CreateDirectory(Path.Combine(Global.AppData, "altelix", "Terminal".ToLower()));
-						if (!Directory.Exists(Path.Combine(Global.AppData, "altelix", "Terminal".ToLower(), "sessions")))
-							Directory.CreateDirectory(Path.Combine(Global.AppData, "altelix", "Terminal".ToLower(), "sessions"));
+						if (!Directory.Exists(Path.Combine(Global.AppData, "altelix", Global.AppDataFolder.ToLower())))
+							Directory.CreateDirectory(Path.Combine(Global.AppData, "altelix", Global.AppDataFolder.ToLower()));
+						if (!Directory.Exists(Path.Combine(Global.AppData, "altelix", Global.AppDataFolder.ToLower(), "sessions")))
+							Directory.CreateDirectory(Path.Combine(Global.AppData, "altelix", Global.AppDataFolder.ToLower(), "sessions"));
 					}
 				}
 				catch
@@ -113,12 +113,12 @@ namespace SolteRia
 					Global.AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 					if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix")))
 						Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix"));
-					if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", "Terminal")))
-						Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", "Terminal"));
-					if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", "Terminal", "sessions")))
-						Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", "Terminal", "sessions"));
+					if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder)))
+						Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder));
+					if (!Directory.Exists(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder, "sessions")))
+						Directory.CreateDirectory(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder, "sessions"));
 				}
-				Global.AppData = Directory.Exists(Path.Combine(Global.AppData, "Altelix", "Terminal")) ? Path.Combine(Global.AppData, "Altelix", "Terminal") : Path.Combine(Global.AppData, "altelix", "Terminal".ToLower());
+				Global.AppData = Directory.Exists(Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder)) ? Path.Combine(Global.AppData, "Altelix", Global.AppDataFolder) : Path.Combine(Global.AppData, "altelix", Global.AppDataFolder.ToLower());
 			}
 
 			//  *************
@@ -891,9 +891,9 @@ namespace SolteRia
 
 			if (sp.BytesToRead == 0) return;
 
-			string I = sp.ReadExisting();
-			if (I.Length > 0)
-				SetResponse(I);
+			string Data = sp.ReadExisting();
+			if (Data.Length > 0)
+				SetResponse(Data);
 		}
 		
 		#region Hub Device functions
@@ -982,7 +982,7 @@ namespace SolteRia
 				else
 					Global.timerRx.Interval = 40;
 
-				Data = Data.Replace(Convert.ToString('\u0004'), "");
+				Data = Data.Replace("\u0004", "");
 				n = Data.Length;
 
 				txtLog.SelectionStart = txtLog.Text.Length;
@@ -1160,8 +1160,8 @@ namespace SolteRia
 						goto early_out;
 					}
 
-					string X = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
-					lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", " + Global.Device_Hw + ", EORF:" + X;
+					string PrintableEORF = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
+					lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", " + Global.Device_Hw + ", EORF:" + PrintableEORF;
 					if (Global.Device_Hw.Contains("Hub-A") || Global.Device_Hw.Contains("Hub-H"))
 						lblStatus.Text += ", IP:" + GetIP(ref Global.Comm);
 				}
@@ -1200,8 +1200,8 @@ namespace SolteRia
 						}
 					}
 
-					string X = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
-					lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", EORF:" + X;
+					string PrintableEORF = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
+					lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", EORF:" + PrintableEORF;
 					if (Global.Device_Hw.Contains("Hub-A") || Global.Device_Hw.Contains("Hub-H"))
 						lblStatus.Text += ", IP:" + GetIP(ref Global.Comm);
 				}
@@ -1299,7 +1299,7 @@ namespace SolteRia
 		#region Send Commands
 		private void txtCommand_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.KeyValue == 38) // Arrow Up
+			if (e.KeyCode == Keys.Up)
 			{
 				if (RecentCommands_Count == 0) return;
 
@@ -1312,7 +1312,7 @@ namespace SolteRia
 				txtCommand.ForeColor = SystemColors.WindowText;
 				e.Handled = true;
 			}
-			else if (e.KeyValue == 40) // Arrow Down
+			else if (e.KeyCode == Keys.Down)
 			{
 				if (RecentCommands_Count == 0 || RecentCommands_Dir == 0) return;
 
@@ -1729,8 +1729,8 @@ namespace SolteRia
 				else
 					Global.timerRx.Enabled = true;
 
-				string X = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
-				lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", " + Global.Device_Hw + ", EORF:" + X;
+				string PrintableEORF = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
+				lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", " + Global.Device_Hw + ", EORF:" + PrintableEORF;
 
 				txtLog.SelectionStart = txtLog.Text.Length;
 				txtLog.SelectedText = Environment.NewLine;
@@ -1766,7 +1766,7 @@ namespace SolteRia
 			if (AttendKeyboardEvent(e))
 				return;
 
-			if (e.KeyValue >= 65)
+			if (e.KeyValue >= (int)Keys.A)
 			{
 				txtCommand.ForeColor = SystemColors.WindowText;
 
@@ -2232,8 +2232,8 @@ namespace SolteRia
 				return true;
 			}
 
-			string X = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
-			lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", " + Global.Device_Hw + ", EORF:" + X;
+			string PrintableEORF = Global.DevEORF.Replace("\r", "[13]").Replace("\n", "[10]").Replace("\u0004", "[04]");
+			lblStatus.Text = "Connected to " + Global.AvailableDevices[Global.Device_PortID].PortName + " @ " + Global.Device_Baudrate.ToString() + " baud, SN:" + Global.Device_SN + ", FWv:" + Global.Device_Fw + ", " + Global.Device_Hw + ", EORF:" + PrintableEORF;
 			
 			if (Global.DaisyChainEnabled == true)
 			{
@@ -2456,14 +2456,14 @@ namespace SolteRia
 					if (Global.isPortable)
 					{
 						string P = Path.GetFullPath(Path.GetDirectoryName(Application.ExecutablePath));
-						P = Path.GetFullPath(Path.Combine(P, "..", "doc", "software", "Terminal".ToLower()));
+						P = Path.GetFullPath(Path.Combine(P, "..", "doc", "software", Global.AppDataFolder.ToLower()));
 
 						if (File.Exists(Path.Combine(P, "help.epub")))
 							Global.OpenEbook(this, Path.Combine(P, "help.epub"));
 					}
 					else
 					{
-						string P = Path.Combine("/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "help.epub");
+						string P = Path.Combine("/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "help.epub");
 						if (File.Exists(P))
 							Global.OpenEbook(this, P);
 						else
@@ -2761,10 +2761,10 @@ namespace SolteRia
 								if (isFormOpened("frmScriptEditor"))
 								{
 									string parameter = Global.GetParameter(line, 1).Trim();
-									int X = 0;
-									Int32.TryParse(parameter, out X);
+									int Value = 0;
+									Int32.TryParse(parameter, out Value);
 
-									ScriptEditor.Left = this.Left + X;
+									ScriptEditor.Left = this.Left + Value;
 								}
 							}
 							else if (P == "EditorTop")
@@ -2772,10 +2772,10 @@ namespace SolteRia
 								if (isFormOpened("frmScriptEditor"))
 								{
 									string parameter = Global.GetParameter(line, 1).Trim();
-									int X = 0;
-									Int32.TryParse(parameter, out X);
+									int Value = 0;
+									Int32.TryParse(parameter, out Value);
 
-									ScriptEditor.Top = this.Top + X;
+									ScriptEditor.Top = this.Top + Value;
 								}
 							}
 							else if (P == "EditorWidth")
@@ -2783,10 +2783,10 @@ namespace SolteRia
 								if (isFormOpened("frmScriptEditor"))
 								{
 									string parameter = Global.GetParameter(line, 1).Trim();
-									int X = 0;
-									Int32.TryParse(parameter, out X);
+									int Value = 0;
+									Int32.TryParse(parameter, out Value);
 
-									ScriptEditor.Width = X;
+									ScriptEditor.Width = Value;
 								}
 							}
 							else if (P == "EditorHeight")
@@ -2794,10 +2794,10 @@ namespace SolteRia
 								if (isFormOpened("frmScriptEditor"))
 								{
 									string parameter = Global.GetParameter(line, 1).Trim();
-									int X = 0;
-									Int32.TryParse(parameter, out X);
+									int Value = 0;
+									Int32.TryParse(parameter, out Value);
 
-									ScriptEditor.Height = X;
+									ScriptEditor.Height = Value;
 								}
 							}
 						}

@@ -46,7 +46,7 @@ namespace SolteRia
                 lblInfo.Location = tabEditors.Location;
             }
 
-            string ExampleFolderPath = Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "scripts" });
+            string ExampleFolderPath = Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "scripts" });
             string[] innerFilesFC = new string[] { "example.fcs", "example_capture_and_read.fcs" };
             bool fAddedFC = false;
             for (int iFiles = 0; iFiles < innerFilesFC.Length; iFiles++)
@@ -84,7 +84,7 @@ namespace SolteRia
         private void BtnMenu_Help_Examples_Click(object sender, EventArgs e)
         {
             ToolStripMenuItem tmp = (ToolStripMenuItem)sender;
-            string path = Path.Combine(Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "scripts" }), tmp.Text);
+            string path = Path.Combine(Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "scripts" }), tmp.Text);
             
             if (File.Exists(path)) 
                 OpenScript(path);
@@ -280,7 +280,7 @@ namespace SolteRia
             if (Message.Length > 0)
                 Message = Message + " ";
             if (ts.Milliseconds > 0)
-                Message = Message + Math.Ceiling(Convert.ToDouble(ts.Milliseconds)).ToString() + "ms";
+                Message = Message + ts.Milliseconds.ToString() + "ms";
             lblStatus_Time.Text = Message;
         }
 
@@ -1115,7 +1115,7 @@ namespace SolteRia
             }
             else
             {
-                string FilePDF = Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "altelix_scripting.pdf" });
+                string FilePDF = Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "altelix_scripting.pdf" });
                 if (File.Exists(FilePDF))
                     Global.OpenPDF(this, FilePDF);
             }
@@ -1130,7 +1130,7 @@ namespace SolteRia
             }
             else
             {
-                string FilePDF = Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "python_scripting.pdf" });
+                string FilePDF = Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "python_scripting.pdf" });
                 if (File.Exists(FilePDF))
                     Global.OpenPDF(this, FilePDF);
             }
@@ -1151,7 +1151,7 @@ namespace SolteRia
             }
             else
             {
-                string FileEpub = Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "help.epub" });
+                string FileEpub = Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "help.epub" });
                 if (System.IO.File.Exists(FileEpub))
                     Global.OpenEbook(this, FileEpub);
             }
@@ -1180,7 +1180,7 @@ namespace SolteRia
                 string tmp = Global.RecentScripts[Global.RecentScripts.Count - i - 1];
                 ToolStripMenuItem btnapp = new ToolStripMenuItem(tmp.Length < 50 ? tmp : "..." + tmp.Substring(tmp.Length - 50));
                 btnapp.Click += btnMenu_Open_List_Click;
-                btnapp.Tag = (object)(Global.RecentScripts.Count - i - 1);
+                btnapp.Tag = Global.RecentScripts.Count - i - 1;
                 btnapp.Visible = true;
                 btnMenu_Open.DropDownItems.Add(btnapp);
             }
@@ -1324,7 +1324,7 @@ namespace SolteRia
         private void NewFromExample(string path)
         {
             string tmp = "";
-            string ExampleFolder = Global.isWindows ? Path.GetDirectoryName(Application.ExecutablePath) : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower() });
+            string ExampleFolder = Global.isWindows ? Path.GetDirectoryName(Application.ExecutablePath) : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower() });
 
             if (!Directory.Exists(Path.Combine(ExampleFolder, "scripts")))
             {
@@ -1407,14 +1407,14 @@ namespace SolteRia
 
         private void btnMenu_Help_Examples_Altelix_Click(object sender, EventArgs e)
         {
-            string path = Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "scripts" });
+            string path = Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "scripts" });
             if (Directory.Exists(path))
                 Process.Start(path);
         }
 
         private void btnMenu_Help_Examples_Python_Click(object sender, EventArgs e)
         {
-            string path = Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", "Terminal".ToLower(), "scripts" });
+            string path = Global.isWindows ? Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "scripts") : Path.Combine(new string[] { "/", "usr", "share", "doc", "altelix", "software", Global.AppDataFolder.ToLower(), "scripts" });
             if (Directory.Exists(path))
                 Process.Start(path);
         }

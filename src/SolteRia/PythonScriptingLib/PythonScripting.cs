@@ -466,7 +466,7 @@ namespace SolteRia.PythonScriptingLib
         //**************************
         public void Delay(int value)
         {
-            System.Threading.Thread.Sleep((int)(value * 1000));
+            System.Threading.Thread.Sleep(value * 1000);
         }
 
 
@@ -475,7 +475,7 @@ namespace SolteRia.PythonScriptingLib
         //**************************
         public void Delayms(int value)
         {
-            System.Threading.Thread.Sleep((int)(value));
+            System.Threading.Thread.Sleep(value);
         }
 
         //******************************
